@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+	/// Does the engine's part for the game: loads scenes through their builders, runs frames at a
+	/// fixed step and turns typed commands into input, button clicks and prints.
+	public class Shell
+	{
+		public readonly List<string> log = new List<string>();
+		public bool Quit => Engine.quitRequested;
+		string lastScene;
+
+		public Shell(string dataDir = null)
+		{
+			Engine.Reset();
+			Application.persistentDataPath = dataDir ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "railcart");
+			Debug.sink = Print;
+			UnityEngine.Random.InitState(1);
+			Scenes.Register();
+		}
+
+		public void Print(string line)
+		{
+			log.Add(line);
+			Console.WriteLine(line);
+		}
+
+		public void Start(string scene)
+		{
+			Engine.LoadScene(scene);
+			Frames(1);
+		}
+
+		public void Frames(int n)
+		{
+			for (int i = 0; i < n && !Quit; i++)
+			{
+				Engine.Frame();
+				if (Application.loadedLevelName != lastScene)
+				{
+					lastScene = Application.loadedLevelName;
+					Print("[scene] " + lastScene + " loaded");
+				}
+			}
+		}
+
+		public void Wait(float seconds) => Frames(Mathf.Max(1, Mathf.RoundToInt(seconds / Engine.frameStep)));
+
+		/// A finger down for one frame and up the next; ui tells that it lands on a button.
+		public void Tap(float x, float y, bool ui = false) => Hold(x, y, 0f, ui);
+
+		public void Hold(float x, float y, float seconds, bool ui = false)
+		{
+			EventSystem.pointerOverUI = ui;
+			Input.Press(new Vector2(x, y));
+			Wait(seconds);
+			Input.Release();
+			Frames(1);
+			EventSystem.pointerOverUI = false;
+		}
+
+		public void Drag(Vector3 from, Vector3 to, float seconds)
+		{
+			int n = Mathf.Max(2, Mathf.RoundToInt(seconds / Engine.frameStep));
+			Input.Press(from);
+			for (int i = 1; i <= n; i++)
+			{
+				Frames(1);
+				Input.Move(Vector3.Lerp(from, to, (float)i / n));
+			}
+			Input.Release();
+			Frames(1);
+		}
+
+		/// Where a finger would touch to point at a world position through the main camera.
+		public Vector2 ScreenOf(Vector3 world) => Camera.main.WorldToScreenPoint(world);
+
+		/// Calls a public method of a script in the loaded scene, as a UI button's onClick does.
+		public object Click(string target, params string[] args)
+		{
+			string[] parts = target.Split('.');
+			var type = typeof(Loader).Assembly.GetType(parts[0]) ?? throw new ArgumentException("No script " + parts[0]);
+			var obj = Find(type) ?? throw new ArgumentException("No " + parts[0] + " in the scene");
+			var m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+				.First(x => x.Name == parts[1] && x.GetParameters().Length == args.Length);
+			var values = m.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
+			object result = m.Invoke(m.IsStatic ? null : obj, values);
+			Frames(1);
+			return result;
+		}
+
+		public static Component Find(Type type)
+		{
+			var all = Engine.All().SelectMany(g => g.GetComponents<Component>()).Where(type.IsInstanceOfType).ToList();
+			return all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault();
+		}
+		public static T Find<T>() where T : Component => (T)Find(typeof(T));
+
+		static object Parse(string s, Type t)
+		{
+			if (t == typeof(Vector3))
+			{
+				var v = s.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+				return new Vector3(v[0], v[1], v[2]);
+			}
+			if (t.IsEnum) return Enum.Parse(t, s);
+			return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+		}
+
+		static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+		public void Run(string line)
+		{
+			string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			try
+			{
+				switch (w[0])
+				{
+					case "wait": Wait(F(w[1])); break;
+					case "tap": Tap(F(w[1]), F(w[2]), w.Length > 3 && w[3] == "ui"); break;
+					case "hold": Hold(F(w[1]), F(w[2]), F(w[3])); break;
+					case "touch":
+						Vector2 p = ScreenOf(new Vector3(F(w[1]), w.Length > 3 ? F(w[3]) : 0f, F(w[2])));
+						Hold(p.x, p.y, 0.1f);
+						break;
+					case "swipe":
+						var c = new Vector3(Screen.width / 2f, Screen.height / 2f);
+						var d = w[1] == "left" ? new Vector3(-300, 0) : w[1] == "right" ? new Vector3(300, 0) : w[1] == "up" ? new Vector3(0, 300) : new Vector3(0, -300);
+						Drag(c, c + d, 0.2f);
+						break;
+					case "click":
+						object r = Click(w[1], w.Skip(2).ToArray());
+						if (r != null) Print("= " + r);
+						break;
+					case "key":
+						Input.KeyUp((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
+						Frames(1);
+						break;
+					case "answer":
+						if (!MobileNativeDialog.Answer(w[1] == "yes")) Print("no dialog is open");
+						Frames(1);
+						break;
+					case "show": Show(); break;
+					case "quit": Engine.quitRequested = true; break;
+					default: Print("unknown command: " + w[0]); break;
+				}
+			}
+			catch (Exception e) when (!(e is OutOfMemoryException))
+			{
+				Print("error: " + (e is TargetInvocationException t ? t.InnerException : e).Message);
+			}
+		}
+
+		/// What the game shows: the scene, the texts and windows on screen, the music, the saved values.
+		public void Show()
+		{
+			Print($"scene: {Application.loadedLevelName}  time: {Time.time:0.00}s  timeScale: {Time.timeScale}");
+			var live = Engine.All().Where(g => g.activeInHierarchy).ToList();
+			foreach (var g in live)
+			{
+				string text = g.GetComponent<Text>()?.text ?? g.GetComponent<TextMesh>()?.text;
+				if (!string.IsNullOrEmpty(text)) Print($"  text {PathOf(g)}: {text.Replace("\n", " / ")}");
+			}
+			foreach (var g in live.Where(g => g.name.Contains("Window") || g.name.Contains("Panel")))
+				Print($"  shown {PathOf(g)}");
+			if (AudioManager.instance)
+			{
+				var bgm = AudioManager.instance.source_BGM;
+				Print($"  music: {bgm.clip?.name ?? "-"} {(bgm.isPlaying ? "playing" : "stopped")} volume {bgm.volume:0.00}{(bgm.mute ? " muted" : "")}");
+			}
+			Print("  saved: " + string.Join(", ", PlayerPrefs.All.OrderBy(p => p.Key).Select(p => p.Key + "=" + p.Value)));
+		}
+
+		public static string PathOf(GameObject g) => g.transform.parent == null ? g.name : PathOf(g.transform.parent.gameObject) + "/" + g.name;
+	}
+}

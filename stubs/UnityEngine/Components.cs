@@ -1,0 +1,158 @@
+// Part of a plain stand-in for the Unity engine: cameras, renderers, lights, animators, particles,
+// sound and the UI. There is no renderer, mixer or animation player: each keeps what the scripts set
+// on it, so that the start program can print it.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class AudioClip : Object { }
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f, pitch = 1f;
+		public bool mute, loop, isPlaying;
+		bool paused;
+		/// The clips played as one-shots, newest last.
+		[System.NonSerialized] public readonly List<string> oneShots = new List<string>();
+		public void Play() { isPlaying = true; paused = false; }
+		public void Stop() { isPlaying = false; paused = false; }
+		public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
+		public void UnPause() { if (paused) { isPlaying = true; paused = false; } }
+		public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
+		public void PlayOneShot(AudioClip c, float volumeScale) => oneShots.Add(c?.name);
+	}
+
+	public class Camera : Behaviour
+	{
+		public float fieldOfView = 60f;
+		public static Camera main => GameObject.FindWithTag("MainCamera")?.GetComponent<Camera>();
+
+		public Ray ScreenPointToRay(Vector3 p) => new Ray(transform.position, ScreenToWorldPoint(new Vector3(p.x, p.y, 1f)) - transform.position);
+
+		/// A plain perspective camera: z is the distance in front of the camera.
+		public Vector3 ScreenToWorldPoint(Vector3 p)
+		{
+			float h = System.MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * 2f, w = h * Screen.width / Screen.height;
+			var local = new Vector3((p.x / Screen.width - 0.5f) * w * p.z, (p.y / Screen.height - 0.5f) * h * p.z, p.z);
+			return transform.position + transform.rotation * local;
+		}
+
+		/// Where a world point shows on the screen: what a finger taps to touch it.
+		public Vector3 WorldToScreenPoint(Vector3 world)
+		{
+			Vector3 local = Quaternion.Inverse(transform.rotation) * (world - transform.position);
+			float h = System.MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * 2f, w = h * Screen.width / Screen.height;
+			return new Vector3((local.x / (local.z * w) + 0.5f) * Screen.width, (local.y / (local.z * h) + 0.5f) * Screen.height, local.z);
+		}
+	}
+
+	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+	public class Canvas : Behaviour { public RenderMode renderMode; }
+	public class RectTransform : Transform { }
+
+	public class Material : Object
+	{
+		public Color color = Color.white;
+		public Material(Material source) { if (source != null) { color = source.color; name = source.name; } }
+		public Material(string name) { this.name = name; }
+	}
+
+	public class Renderer : Component
+	{
+		bool _enabled = true;
+		Material _material;
+		[System.NonSerialized] bool ownMaterial;
+		public bool enabled { get => _enabled; set => _enabled = value; }
+		public string sortingLayerName = "Default";
+		public int sortingOrder;
+		public Material sharedMaterial { get => _material; set { _material = value; ownMaterial = false; } }
+		public Material material
+		{
+			get
+			{
+				if (!ownMaterial) { _material = new Material(_material); ownMaterial = true; }
+				return _material;
+			}
+			set { _material = value; ownMaterial = false; }
+		}
+	}
+	public class MeshRenderer : Renderer { }
+	public class SpriteRenderer : Renderer { }
+	public class TrailRenderer : Renderer { public float time; }
+
+	public class TextMesh : Component { public string text = ""; }
+
+	public enum LightShadows { None, Hard, Soft }
+	public class Light : Behaviour
+	{
+		public float intensity = 1f;
+		public LightShadows shadows;
+	}
+
+	public static class RenderSettings
+	{
+		public static bool fog;
+		public static Color fogColor;
+		public static float fogStartDistance, fogEndDistance;
+	}
+
+	public class Animator : Behaviour
+	{
+		/// The triggers set since the last Rebind, oldest first, and the bools.
+		[System.NonSerialized] public readonly List<string> triggers = new List<string>();
+		[System.NonSerialized] public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+		public void SetTrigger(string name) => triggers.Add(name);
+		public void SetBool(string name, bool value) => bools[name] = value;
+		public void Rebind() { triggers.Clear(); bools.Clear(); }
+	}
+
+	public class ParticleSystem : Component
+	{
+		public bool isPlaying { get; private set; }
+		public float startLifetime = 1f;
+		/// How many particles were emitted in all: there is no particle to draw.
+		public int emitted;
+		public void Play() => isPlaying = true;
+		public void Stop() => isPlaying = false;
+		public void Clear() { }
+		public void Emit(int count) => emitted += count;
+	}
+
+	public class Texture : Object { }
+	public enum TextureFormat { RGB24, RGBA32 }
+	public class Texture2D : Texture
+	{
+		public int width, height;
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; }
+		public void ReadPixels(Rect source, int destX, int destY) { }
+		public void Apply() { }
+	}
+}
+
+namespace UnityEngine.UI
+{
+	public class Graphic : Behaviour { public Color color = Color.white; }
+	public class Text : Graphic { public string text = ""; }
+	public class Image : Graphic { public float fillAmount = 1f; }
+	public class RawImage : Graphic { public Texture texture; }
+	public class Shadow : Behaviour { public Color effectColor; }
+	public class Outline : Shadow { }
+	public class Selectable : Behaviour { public bool interactable = true; }
+	public class Button : Selectable { }
+	public class Slider : Selectable { public float value; }
+	public class Scrollbar : Selectable { public float size; }
+}
+
+namespace UnityEngine.EventSystems
+{
+	public class EventSystem : Behaviour
+	{
+		static EventSystem instance;
+		/// Set by the start program when a tap lands on a button.
+		public static bool pointerOverUI;
+		public static EventSystem current => instance ??= new EventSystem();
+		public bool IsPointerOverGameObject() => pointerOverUI;
+		public bool IsPointerOverGameObject(int pointerId) => pointerOverUI;
+	}
+}
