@@ -16,6 +16,7 @@ namespace Host
 				Console.WriteLine("> " + line);
 				shell.Run(line);
 			}
+			UnityEngine.PlayerPrefs.Save();	// as the engine does when the application closes
 			return 0;
 		}
 	}

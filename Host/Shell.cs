@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -17,6 +18,7 @@ namespace Host
 		public readonly List<string> log = new List<string>();
 		public bool Quit => Engine.quitRequested;
 		string lastScene;
+		int lastLoad;
 
 		public Shell(string dataDir = null)
 		{
@@ -44,9 +46,10 @@ namespace Host
 			for (int i = 0; i < n && !Quit; i++)
 			{
 				Engine.Frame();
-				if (Application.loadedLevelName != lastScene)
+				if (Application.loadedLevelName != lastScene || Engine.loads != lastLoad)
 				{
 					lastScene = Application.loadedLevelName;
+					lastLoad = Engine.loads;
 					Print("[scene] " + lastScene + " loaded");
 				}
 			}
@@ -149,6 +152,7 @@ namespace Host
 						Frames(1);
 						break;
 					case "show": Show(); break;
+					case "list": List(w[1]); break;
 					case "quit": Engine.quitRequested = true; break;
 					default: Print("unknown command: " + w[0]); break;
 				}
@@ -163,20 +167,48 @@ namespace Host
 		public void Show()
 		{
 			Print($"scene: {Application.loadedLevelName}  time: {Time.time:0.00}s  timeScale: {Time.timeScale}");
-			var live = Engine.All().Where(g => g.activeInHierarchy).ToList();
+			var live = Engine.All().Where(g => g.activeInHierarchy && !SlidOut(g)).ToList();
 			foreach (var g in live)
 			{
-				string text = g.GetComponent<Text>()?.text ?? g.GetComponent<TextMesh>()?.text;
-				if (!string.IsNullOrEmpty(text)) Print($"  text {PathOf(g)}: {text.Replace("\n", " / ")}");
+				var ui = g.GetComponent<Text>();
+				string text = ui != null ? (ui.enabled ? ui.text : null) : g.GetComponent<TextMesh>()?.text;
+				if (!string.IsNullOrEmpty(text)) Print($"  text {PathOf(g)}: {Regex.Replace(text, "<[^>]+>", "").Replace("\n", " / ")}");
 			}
 			foreach (var g in live.Where(g => g.name.Contains("Window") || g.name.Contains("Panel")))
 				Print($"  shown {PathOf(g)}");
+			// Screens that an animator slides in (its bools), and the buttons that cannot be pressed.
+			foreach (var a in live.Select(g => g.GetComponent<Animator>()).Where(a => a != null && a.bools.Any(b => b.Value)))
+				Print($"  shown {PathOf(a.gameObject)} ({string.Join(", ", a.bools.Where(b => b.Value).Select(b => b.Key))})");
+			var off = live.Where(g => g.GetComponent<Button>() is Button b && !b.interactable).Select(g => g.name).ToList();
+			if (off.Count > 0) Print("  cannot press: " + string.Join(", ", off));
 			if (AudioManager.instance)
 			{
 				var bgm = AudioManager.instance.source_BGM;
 				Print($"  music: {bgm.clip?.name ?? "-"} {(bgm.isPlaying ? "playing" : "stopped")} volume {bgm.volume:0.00}{(bgm.mute ? " muted" : "")}");
 			}
 			Print("  saved: " + string.Join(", ", PlayerPrefs.All.OrderBy(p => p.Key).Select(p => p.Key + "=" + p.Value)));
+		}
+
+		/// Where the active objects holding that script (or engine component) are, e.g. `list Enemy_GoastScript`.
+		public void List(string type)
+		{
+			var t = typeof(Loader).Assembly.GetType(type) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + type) ?? typeof(GameObject).Assembly.GetType("UnityEngine.UI." + type) ?? throw new ArgumentException("No script " + type);
+			foreach (var c in Engine.All().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Component>()).Where(t.IsInstanceOfType))
+				Print($"  {PathOf(c.gameObject)} at {c.transform.position}" + c switch
+				{
+					HPbarScript h => $" hp {h.nowHP:0.#}/{h.maxHP:0.#}",
+					ParticleSystem p => $" emitted {p.emitted}{(p.isPlaying ? " playing" : "")}",
+					Animator a => " triggers " + string.Join(",", a.triggers),
+					_ => "",
+				});
+		}
+
+		/// Off screen: under a screen that an animator slides in with a bool, while all its bools are false.
+		static bool SlidOut(GameObject g)
+		{
+			for (Transform t = g.transform; t != null; t = t.parent)
+				if (t.GetComponent<Animator>() is Animator a && a.bools.Count > 0 && !a.bools.Values.Any(v => v)) return true;
+			return false;
 		}
 
 		public static string PathOf(GameObject g) => g.transform.parent == null ? g.name : PathOf(g.transform.parent.gameObject) + "/" + g.name;

@@ -75,7 +75,7 @@ public class EnemyBulletScript : MonoBehaviour
         {
             if (move)
             {
-                transf_EnemyBullet.Translate(transf_EnemyBullet.forward * bulletSpeed * Time.deltaTime);
+                transf_EnemyBullet.Translate(Vector3.forward * bulletSpeed * Time.deltaTime);
             }
 
             else

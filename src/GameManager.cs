@@ -162,7 +162,10 @@ public class GameManager : MonoBehaviour {
 	// ゲームオーバー：リザルト画面の表示はUIに任せる
 	public void GameOver () {
 		isSavedNowRun = false;
-		GameObject.FindWithTag ("Canvas").GetComponent<UIScript> ().GameOver_UI ();
+		GameObject go_Canvas = GameObject.FindWithTag ("Canvas");
+		// 広告のタイミング（クリア時は GameClear_UI が加える）
+		go_Canvas.GetComponent<UnityAdsScript> ().AddAdsTimingPoint ();
+		go_Canvas.GetComponent<UIScript> ().GameOver_UI ();
 	}
 
 	// ゲームクリア：クリア演出とリザルト画面の表示はUIに任せる

@@ -46,4 +46,14 @@ public class GateScript : MonoBehaviour {
 			r.material.color = color;
 		}
 	}
+
+	/// <summary>
+	/// The cart reaching the gate starts the next stage (nothing else calls GenerateNextStage); the
+	/// gate carries a trigger collider for it.
+	/// </summary>
+	void OnTriggerEnter (Collider col) {
+		if (col.tag == "Player") {
+			GameObject.FindWithTag ("MapGenerator").GetComponent<MapGenerator> ().GenerateNextStage ();
+		}
+	}
 }

@@ -32,6 +32,7 @@ public class IconArrowScript : MonoBehaviour {
 	public void SetYPos (float y) {
 		defaultYPos = y;
 		moveTimer = 0f;
-		transf_Arrow.position = new Vector3 (transf_Arrow.position.x, y, transf_Arrow.position.z);
+		// transform, not transf_Arrow: the tutorial calls this on arrows that were never active yet, before their Awake.
+		transform.position = new Vector3 (transform.position.x, y, transform.position.z);
 	}
 }

@@ -187,7 +187,7 @@ public class ItemScript : MonoBehaviour {
 				break;
 			case "Invisible":
 				num=2;
-				if(GameManager.instance.CheckFirstGetItem(num)){
+				if(GameManager.instance.CheckFirstGetItem(num) && !Application.loadedLevelName.Contains("Tutorial")){
 					GameObject.FindWithTag("Canvas").GetComponent<UIScript>().FirstGetItem(num);
 					GameManager.instance.SaveFirstGetItem(num);
 				}

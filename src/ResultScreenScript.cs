@@ -8,9 +8,10 @@ public class ResultScreenScript : MonoBehaviour {
 	GameObject resultCharacter;
 
 	/// <summary>
-	/// Activates resultCharacter. list_Chara is not read here.
+	/// Activates resultCharacter, the figure in list_Chara of the character in use.
 	/// </summary>
 	public void SetResultCharacter(){
+		resultCharacter = list_Chara [CharacterManager.instance.UsingCharacterNum];
 		resultCharacter.gameObject.SetActive (true);
 	}
 }

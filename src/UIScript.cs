@@ -1012,8 +1012,8 @@ public class UIScript : MonoBehaviour
         countTimer = 0;
         startAddTotalCoin = true;
 
-        // With zero coins there is nothing to count, so the wait is skipped; the flag stays set
-        // and only redraws the same value.
+        // With zero coins there is nothing to count, so the wait is skipped; the flag is cleared
+        // after the short wait below.
         if (nowCoin != 0)
         {
             while (countTimer < 1.0f)
@@ -1024,6 +1024,7 @@ public class UIScript : MonoBehaviour
 
         yield return new WaitForSeconds(0.1f);
 
+        startAddTotalCoin = false;
 
         //データ処理系が終わった段階で、スクリーンショットを表示
         if (showScreenShot)

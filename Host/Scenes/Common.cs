@@ -38,17 +38,18 @@ namespace Host
 			return g;
 		}
 
-		/// The project's layer matrix: used bullets and the dead touch nothing; bullets pass
-		/// through each other and through the player.
+		/// The project's layer matrix: used bullets touch nothing; bullets pass through each other
+		/// and through the player. Dead is the cart's layer while it blinks, is invincible or has a
+		/// barrier: it still rides rails and ground and breaks props (CartController's onInvisible
+		/// branch), but no bullet meets it; a dead cart's collider is off anyway.
 		static void Layers()
 		{
 			int used = LayerMask.NameToLayer("UsedBullet"), dead = LayerMask.NameToLayer("Dead");
 			int bullet = LayerMask.NameToLayer("Bullet"), enemyBullet = LayerMask.NameToLayer("EnemyBullet"), player = LayerMask.NameToLayer("Player");
 			for (int i = 0; i < 32; i++)
-			{
 				Physics.IgnoreLayerCollision(used, i);
-				Physics.IgnoreLayerCollision(dead, i);
-			}
+			Physics.IgnoreLayerCollision(dead, bullet);
+			Physics.IgnoreLayerCollision(dead, enemyBullet);
 			Physics.IgnoreLayerCollision(bullet, bullet);
 			Physics.IgnoreLayerCollision(bullet, player);
 			Physics.IgnoreLayerCollision(bullet, enemyBullet);

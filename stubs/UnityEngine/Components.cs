@@ -5,22 +5,30 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class AudioClip : Object { }
+	/// The sounds are blank placeholders: each counts as lasting one second.
+	public class AudioClip : Object { public float length { get; internal set; } = 1f; }
 
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
-		public bool mute, loop, isPlaying;
-		bool paused;
+		public bool mute, loop;
+		bool playing, paused;
+		float oneShotEnd = -1f;
 		/// The clips played as one-shots, newest last.
 		[System.NonSerialized] public readonly List<string> oneShots = new List<string>();
-		public void Play() { isPlaying = true; paused = false; }
-		public void Stop() { isPlaying = false; paused = false; }
-		public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
-		public void UnPause() { if (paused) { isPlaying = true; paused = false; } }
+		/// True while the clip plays, and while a one-shot still sounds.
+		public bool isPlaying => playing || Time.time < oneShotEnd;
+		public void Play() { playing = true; paused = false; }
+		public void Stop() { playing = false; paused = false; oneShotEnd = -1f; }
+		public void Pause() { if (playing) { playing = false; paused = true; } }
+		public void UnPause() { if (paused) { playing = true; paused = false; } }
 		public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
-		public void PlayOneShot(AudioClip c, float volumeScale) => oneShots.Add(c?.name);
+		public void PlayOneShot(AudioClip c, float volumeScale)
+		{
+			oneShots.Add(c?.name);
+			if (c != null) oneShotEnd = Mathf.Max(oneShotEnd, Time.time + c.length);
+		}
 	}
 
 	public class Camera : Behaviour
@@ -102,9 +110,39 @@ namespace UnityEngine
 		/// The triggers set since the last Rebind, oldest first, and the bools.
 		[System.NonSerialized] public readonly List<string> triggers = new List<string>();
 		[System.NonSerialized] public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-		public void SetTrigger(string name) => triggers.Add(name);
+		/// Animation events of the clips: setting the trigger sends the method to this object's
+		/// scripts after the delay (scaled time), as an event on the clip's timeline does.
+		public readonly List<(string trigger, string method, float delay)> events = new List<(string, string, float)>();
+		public void SetTrigger(string name)
+		{
+			triggers.Add(name);
+			foreach (var e in events)
+				if (e.trigger == name)
+					foreach (var b in GetComponents<MonoBehaviour>())
+						if (Engine.Method(b.GetType(), e.method) != null) Engine.invokes.Add((b, e.method, Time.time + e.delay));
+			var m = motions.Find(x => x.trigger == name);
+			var owner = GetComponent<MonoBehaviour>();
+			if (m.trigger == null || owner == null) return;
+			StopMotion();
+			Engine.StartCoroutine(owner, Motion(m.move, m.time, m.method, m.arg), "(Animator)");
+		}
+		/// Root motion of the clips: setting the trigger moves the object by `move` (in its own axes)
+		/// over `time` seconds, then sends `method` (if any) with its float, as an event at the clip's end.
+		public readonly List<(string trigger, Vector3 move, float time, string method, float arg)> motions = new List<(string, Vector3, float, string, float)>();
+		System.Collections.IEnumerator Motion(Vector3 move, float time, string method, float arg)
+		{
+			for (float t = 0f; t < time; )
+			{
+				yield return null;
+				float dt = Mathf.Min(Time.deltaTime, time - t);
+				t += dt;
+				transform.Translate(move * (dt / time));
+			}
+			if (method != null) gameObject.SendMessage(method, arg);
+		}
+		void StopMotion() => Engine.coroutines.RemoveAll(c => c.method == "(Animator)" && c.owner.gameObject == gameObject);
 		public void SetBool(string name, bool value) => bools[name] = value;
-		public void Rebind() { triggers.Clear(); bools.Clear(); }
+		public void Rebind() { triggers.Clear(); bools.Clear(); StopMotion(); }
 	}
 
 	public class ParticleSystem : Component

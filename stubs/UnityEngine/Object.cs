@@ -76,6 +76,7 @@ namespace UnityEngine
 		{
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
+			if (c is MonoBehaviour) Prefab.EmptyLists(c);
 			components.Add(c);
 			Engine.Added(c);
 			return c;
@@ -300,6 +301,20 @@ namespace UnityEngine
 					f.SetValue(to, Remap(f.GetValue(from), map));
 				}
 			}
+		}
+
+		/// A script added to an object gets empty lists and arrays in its serialized fields, as the
+		/// engine's serializer gives it (a scene's script never sees a null public List).
+		internal static void EmptyLists(Component c)
+		{
+			for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					Type ft = f.FieldType;
+					if (f.GetValue(c) != null || f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+					if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+				}
 		}
 
 		static object Remap(object v, Dictionary<Object, Object> map)

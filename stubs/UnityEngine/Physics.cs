@@ -1,7 +1,7 @@
 // Part of a plain stand-in for the Unity engine: the least physics that lets the scripts run.
 // Colliders are spheres and boxes with axis-aligned bounds; each fixed step moves the rigidbodies,
 // then a new overlap sends OnCollisionEnter or OnTriggerEnter and a lasting one OnTriggerStay.
-// There is no solver: nothing is pushed apart.
+// There is no solver: nothing is pushed apart; only a body with gravity lands on what is under it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -130,7 +130,9 @@ namespace UnityEngine
 			foreach (var rb in colliders.Select(c => c.attachedRigidbody).Where(r => r != null && !r.isKinematic).Distinct().ToList())
 			{
 				if (rb.useGravity) rb.velocity += gravity * dt;
-				rb.transform.position += rb.velocity * dt;
+				Vector3 move = rb.velocity * dt;
+				if (rb.useGravity && move.y < 0f) move.y = Land(rb, move.y, colliders);
+				rb.transform.position += move;
 			}
 			var bounds = colliders.ToDictionary(c => c, c => c.WorldBounds());
 			var moving = colliders.Where(c => c.attachedRigidbody != null).ToList();
@@ -161,6 +163,26 @@ namespace UnityEngine
 			}
 			touching.Clear();
 			touching.UnionWith(now);
+		}
+
+		/// The one thing taken from a solver: a falling body stops on the top of a solid collider
+		/// without a body that it was above (a cart on the ground); off its edge it falls on.
+		static float Land(Rigidbody rb, float dy, List<Collider> colliders)
+		{
+			foreach (var c in colliders.Where(c => c.attachedRigidbody == rb && !c.isTrigger))
+			{
+				Bounds b = c.WorldBounds();
+				foreach (var s in colliders.Where(s => s.attachedRigidbody == null && !s.isTrigger && !ignored.Contains((c.gameObject.layer, s.gameObject.layer))))
+				{
+					Bounds g = s.WorldBounds();
+					if (b.min.x < g.max.x && b.max.x > g.min.x && b.min.z < g.max.z && b.max.z > g.min.z && b.min.y >= g.max.y - 1e-4f && b.min.y + dy < g.max.y)
+					{
+						dy = Mathf.Min(0f, g.max.y - b.min.y);
+						rb.velocity = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
+					}
+				}
+			}
+			return dy;
 		}
 
 		static Vector3 Overlap(Bounds a, Bounds b) => new Vector3(

@@ -28,6 +28,8 @@ namespace UnityEngine
 		public static readonly List<Exception> errors = new List<Exception>();
 		public static bool quitRequested;
 		public static float frameStep = 0.02f;
+		/// How many scenes were loaded, so that a reload of the same scene can be told.
+		public static int loads;
 
 		public static void RegisterScene(string name, Action build)
 		{
@@ -45,6 +47,8 @@ namespace UnityEngine
 			Time.timeScale = 1f; Time.time = 0f; Time.deltaTime = 0f; fixedTime = 0f; frame = 0;
 			Input.Clear();
 			Physics.Clear();
+			PlayerPrefs.Unload();
+			Screen.SetResolution(720, 1280, true);
 		}
 
 		internal static IEnumerable<GameObject> Live() => objects.Where(g => g.inWorld).ToList();
@@ -61,6 +65,7 @@ namespace UnityEngine
 				if (g.transform.parent == null && !g.keep && !g.isPrefab) DestroyNow(g);
 			objects.RemoveAll(g => g.destroyed || g.isPrefab || g.transform.root.gameObject.isPrefab && !g.transform.root.gameObject.keep);
 			Application.loadedLevelName = name;
+			loads++;
 			Application.loadedLevel = buildOrder.IndexOf(name);
 			loading = true;
 			try { scenes[name](); }
@@ -91,6 +96,9 @@ namespace UnityEngine
 			Time.deltaTime = frameStep * Time.timeScale;
 			Time.time += Time.deltaTime;
 			fixedTime += Time.deltaTime;
+			// Start comes before a script's first FixedUpdate, as in the engine.
+			foreach (var b in Running())
+				if (!b.started) { b.started = true; Call(b, "Start", null); }
 			while (fixedTime >= Time.fixedDeltaTime && Time.timeScale > 0f)
 			{
 				fixedTime -= Time.fixedDeltaTime;
@@ -289,8 +297,10 @@ namespace UnityEngine
 		public static string persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "railcart");
 		public static void LoadLevel(string name) => Engine.RequestLoad(name);
 		public static void LoadLevel(int index) => Engine.RequestLoad(Engine.SceneName(index));
+		/// The engine writes the saved settings when the application quits.
 		public static void Quit()
 		{
+			PlayerPrefs.Save();
 			Engine.quitRequested = true;
 			Debug.Log("[application] quit");
 		}
@@ -324,6 +334,8 @@ namespace UnityEngine
 			}
 		}
 		public static IReadOnlyDictionary<string, int> All => Values;
+		/// Forgets what was not saved, as a fresh start of the program does.
+		internal static void Unload() => values = null;
 		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out int v) ? v : defaultValue;
 		public static void SetInt(string key, int value) => Values[key] = value;
@@ -353,7 +365,11 @@ namespace UnityEngine
 		}
 	}
 
-	public struct Resolution { public int width, height, refreshRate; }
+	public struct Resolution
+	{
+		public int width, height, refreshRate;
+		public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
+	}
 
 	public static class Screen
 	{
