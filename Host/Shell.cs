@@ -186,6 +186,7 @@ namespace Host
 				var bgm = AudioManager.instance.source_BGM;
 				Print($"  music: {bgm.clip?.name ?? "-"} {(bgm.isPlaying ? "playing" : "stopped")} volume {bgm.volume:0.00}{(bgm.mute ? " muted" : "")}");
 			}
+			if (GameManager.instance && GameManager.instance.BossHp != 0f) Print($"  boss hp kept: {GameManager.instance.BossHp:0.#}");
 			Print("  saved: " + string.Join(", ", PlayerPrefs.All.OrderBy(p => p.Key).Select(p => p.Key + "=" + p.Value)));
 		}
 

@@ -522,5 +522,6 @@ public class BossController : MonoBehaviour {
 
 	public void SaveBossHP () {
 
+		GameManager.instance.BossHp = lifePoint;
 	}
 }

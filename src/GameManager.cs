@@ -25,7 +25,8 @@ public class GameManager : MonoBehaviour {
 	private const int PRESENT_COIN = 100;
 
 	/// <summary>
-	/// Only BossController writes it, setting 0 when the boss dies; it is not saved.
+	/// Only BossController writes it: SaveBossHP stores the boss's remaining life when the player
+	/// dies in the battle, and the boss's death sets 0. Nothing reads it, and it is not saved.
 	/// </summary>
 	[System.NonSerialized]
 	public float BossHp = 0f;

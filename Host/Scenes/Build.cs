@@ -55,15 +55,6 @@ namespace Host
 			return g;
 		}
 
-		/// Gives every public List field still null an empty list, as the Inspector serializes them.
-		public static T Lists<T>(this T c) where T : Component
-		{
-			foreach (var f in typeof(T).GetFields())
-				if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>) && f.GetValue(c) == null)
-					f.SetValue(c, Activator.CreateInstance(f.FieldType));
-			return c;
-		}
-
 		/// A child holding a particle system, found by name by the scripts.
 		public static ParticleSystem Particle(this GameObject g, string name) => g.Child(name).Add<ParticleSystem>();
 

@@ -1,14 +1,12 @@
-// ENEMIES NEED (MainScene.Props.cs): EnemyBulletGenerator's lists are null, so its Start throws;
-// `.Lists()` (new in Build.cs) after its Add<EnemyBulletGenerator>(...) gives them empty, as serialized.
 using UnityEngine;
 
 namespace Host
 {
-	/// The enemy pool that Loader makes once and keeps: EnemyGenerator with a prefab of each kind
-	/// (the enemies' shots are in MainScene.Props.cs). Each enemy is tagged by
-	/// its kind, as the player's bullets look up its script; it has a solid body the bullets and the
-	/// cart run into, the children its script finds, and, where its script sets triggers, an Animator
-	/// whose clips move it (root motion) and send its animation events.
+	/// The enemy pool that Loader makes once and keeps: EnemyGenerator with a prefab of each kind (the
+	/// enemies' shots are in MainScene.Props.cs). Each enemy is tagged by its kind, as the player's
+	/// bullets look up its script; it has a solid body the bullets and the cart run into, the children
+	/// its script finds, and, where its script sets triggers, an Animator whose clips move it (root
+	/// motion) and send its animation events.
 	static class Enemies
 	{
 		public static GameObject GeneratorPrefab()
@@ -43,20 +41,22 @@ namespace Host
 				body.Add<MeshRenderer>();
 				shellfish.Particle("Prtcl_Defence");
 				e.pf_Enemy_Shellfish = shellfish;
-				e.pf_Enemy_Squid = Enemy<Enemy_SquidScript>("Squid", 0.6f, 0.6f, 0f).Clip("Move_t", Vector3.zero, 0.3f);
-				e.pf_Enemy_Deadtree = Enemy<Enemy_DeadtreeScript>("Deadtree", 0.8f, 1.4f, 0.7f).Clip("Move_t", Vector3.zero, 0.5f);
+				e.pf_Enemy_Squid = Enemy<Enemy_SquidScript>("Squid", 0.6f, 0.6f, 0f, true);
+				e.pf_Enemy_Deadtree = Enemy<Enemy_DeadtreeScript>("Deadtree", 0.8f, 1.4f, 0.7f, true);
 				e.pf_Enemy_RollingStone = Enemy<Enemy_RollingStoneScript>("RollingStone", 0.8f, 0.8f, 0f);
 				// Shown at scale 0.035, so its body and the charge point are in the model's large units.
 				e.pf_Enemy_Priest = Enemy<Enemy_PriestScript>("Priest", 20f, 28f, 0f).ParticleAt("Prtcl_Charge", 0f, 15f);
-			}).Lists();
+			});
 			return g;
 		}
 
-		// An enemy of the kind: its script and a solid box of that width and height, centred at y.
-		static GameObject Enemy<T>(string kind, float width, float height, float y) where T : Component
+		// An enemy of the kind: its script, a solid box of that width and height centred at y, and an
+		// Animator if it has one (its moves glide by script, so its clips are only looks).
+		static GameObject Enemy<T>(string kind, float width, float height, float y, bool animator = false) where T : Component
 		{
 			var g = B.Prefab("Enemy_" + kind, "Enemy_" + kind);
 			g.Add<T>();
+			if (animator) g.Add<Animator>();
 			g.Add<BoxCollider>(c => { c.size = new Vector3(width, height, width); c.center = new Vector3(0f, y, 0f); });
 			return g;
 		}

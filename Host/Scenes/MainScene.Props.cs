@@ -45,9 +45,10 @@ namespace Host
 			return c;
 		}
 
+		/// An item; ItemScript scales it to 0.02 or 0.025 (the model's size), its collider to about 0.3.
 		static GameObject Item(string name)
 		{
-			var i = B.Prefab(name).Sphere(0.5f);
+			var i = B.Prefab(name).Sphere(12f);
 			i.Add<MeshRenderer>();
 			i.Add<ItemScript>();
 			return i;
@@ -161,7 +162,7 @@ namespace Host
 		/// The boss (tag Boss), waiting inactive until MapGenerator starts the sky stage.
 		static void Boss()
 		{
-			var b = B.Obj("Boss", tag: "Boss", active: false).Box(1.5f, 1f, 1f);
+			var b = B.Obj("Boss", tag: "Boss", active: false).Box(1.5f, 1f, 2f);
 			var bullet = B.Prefab("pf_BossBullet", "Boss_Bullet").Sphere(5f).Body();
 			bullet.Add<BossBulletScript>();
 			var pillar = Prop<PropScript>("pf_StonePillar");

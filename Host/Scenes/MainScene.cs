@@ -202,7 +202,10 @@ namespace Host
 			{
 				b.pf_Bullet_0 = Bullet("pf_Bullet_0"); b.pf_Bullet_1 = Bullet("pf_Bullet_1"); b.pf_Bullet_2 = Bullet("pf_Bullet_2");
 				b.pf_Bullet_3_1 = Bullet("pf_Bullet_3_1"); b.pf_Bullet_3_2 = Bullet("pf_Bullet_3_2"); b.pf_Bullet_4 = Bullet("pf_Bullet_4");
+				// BulletScript's radius 4 at this scale is 0.2: clear of the ground under the nozzle (any
+				// touch sets a power bullet off); its blast radius 20 is 1.
 				b.pf_Bullet_Power = Bullet("pf_Bullet_Power", 4f);
+				((GameObject)b.pf_Bullet_Power).transform.localScale = Vector3.one * 0.05f;
 				b.pf_Bullet_Speed = speed;
 				b.pf_Bullet_Laser = Bullet("pf_Bullet_Laser", 1f, true);
 				b.prtcl_Gun5_Charging = g.Particle("Prtcl_Gun5_Charging");
