@@ -186,6 +186,12 @@ namespace Host
 				var bgm = AudioManager.instance.source_BGM;
 				Print($"  music: {bgm.clip?.name ?? "-"} {(bgm.isPlaying ? "playing" : "stopped")} volume {bgm.volume:0.00}{(bgm.mute ? " muted" : "")}");
 			}
+			var hud = new List<string>();
+			if (Find<LifeScript>() is LifeScript life) hud.Add("life " + life.CurrentLifePoint());
+			if (Find<ScoreScript>() is ScoreScript score) hud.Add("score " + score.GetNowScore());
+			if (Find<CoinCounterScript>() is CoinCounterScript coins) hud.Add("coins " + coins.NowCoin);
+			if (Find<RailCounterScript>() is RailCounterScript rails) hud.Add("rails " + rails.RailCount);
+			if (hud.Count > 0) Print("  player: " + string.Join("  ", hud));
 			if (GameManager.instance && GameManager.instance.BossHp != 0f) Print($"  boss hp kept: {GameManager.instance.BossHp:0.#}");
 			Print("  saved: " + string.Join(", ", PlayerPrefs.All.OrderBy(p => p.Key).Select(p => p.Key + "=" + p.Value)));
 		}
