@@ -126,7 +126,7 @@ namespace UnityEngine
 
 		internal static void Step(float dt)
 		{
-			var colliders = Engine.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
+			var colliders = Engine.All().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
 			foreach (var rb in colliders.Select(c => c.attachedRigidbody).Where(r => r != null && !r.isKinematic).Distinct().ToList())
 			{
 				if (rb.useGravity) rb.velocity += gravity * dt;
@@ -202,7 +202,7 @@ namespace UnityEngine
 		{
 			hit = default;
 			float best = maxDistance;
-			foreach (var c in Engine.Live().Where(g => g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled))
+			foreach (var c in Engine.All().Where(g => g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled))
 			{
 				Bounds b = c.WorldBounds();
 				if (Inside(ray.origin, b)) continue;

@@ -51,7 +51,6 @@ namespace UnityEngine
 			Screen.SetResolution(720, 1280, true);
 		}
 
-		internal static IEnumerable<GameObject> Live() => objects.Where(g => g.inWorld).ToList();
 		/// Every object of the loaded scene and the kept ones, active or not.
 		public static List<GameObject> All() => objects.Where(g => g.inWorld).ToList();
 
@@ -70,8 +69,8 @@ namespace UnityEngine
 			loading = true;
 			try { scenes[name](); }
 			finally { loading = false; }
-			foreach (var g in Live().Where(g => g.activeInHierarchy)) Awaken(g);
-			foreach (var g in Live().Where(g => g.activeInHierarchy && sendLoaded))
+			foreach (var g in All().Where(g => g.activeInHierarchy)) Awaken(g);
+			foreach (var g in All().Where(g => g.activeInHierarchy && sendLoaded))
 				foreach (var b in g.components.OfType<MonoBehaviour>().ToArray())
 					Call(b, "OnLevelWasLoaded", new object[] { Application.loadedLevel });
 		}
@@ -134,7 +133,7 @@ namespace UnityEngine
 			}
 		}
 
-		static List<MonoBehaviour> Running() => Live().Where(g => g.activeInHierarchy)
+		static List<MonoBehaviour> Running() => All().Where(g => g.activeInHierarchy)
 			.SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => b.enabled && !b.destroyed).ToList();
 
 		internal static void Added(Component c)
@@ -272,7 +271,6 @@ namespace UnityEngine
 	}
 
 	public class SerializeField : Attribute { }
-	public class HideInInspector : Attribute { }
 	public class ExecuteInEditMode : Attribute { }
 	public class PropertyAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -284,7 +282,6 @@ namespace UnityEngine
 		public static Action<string> sink = Console.WriteLine;
 		public static void Log(object message) => sink(message?.ToString() ?? "Null");
 		public static void LogError(object message) => sink("ERROR: " + message);
-		public static void LogWarning(object message) => sink("WARNING: " + message);
 	}
 
 	public enum RuntimePlatform { WindowsEditor, Android, IPhonePlayer }
@@ -339,7 +336,6 @@ namespace UnityEngine
 		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out int v) ? v : defaultValue;
 		public static void SetInt(string key, int value) => Values[key] = value;
-		public static bool HasKey(string key) => Values.ContainsKey(key);
 		public static void Save()
 		{
 			Directory.CreateDirectory(Application.persistentDataPath);
@@ -383,7 +379,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum KeyCode { None, Escape, Space, Return }
+	public enum KeyCode { None, Escape }
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public struct Touch

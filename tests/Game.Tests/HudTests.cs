@@ -131,6 +131,7 @@ namespace Game.Tests
 			host.Run("click CartController.Damaged 6");
 			Until(() => UI.anim_GameOverWindow.triggers.Contains("ShowGO"), 1.5f);
 			Assert.Equal(new[] { 1050, 30 }, new[] { Pref("TotalScore"), Pref("TotalCoins") });
+			Assert.Equal(1, Pref("PlayCount"));   // a run of 101 to 250 points counts one toward the next ad
 			Until(() => UI.go_PresentWindow.activeSelf);
 			Assert.Equal("100 Coin!", UI.tx_PresentName.text);
 			Assert.Equal(130, Pref("TotalCoins"));

@@ -298,7 +298,7 @@ namespace Game.Tests
 
 		// Where a finger makes the gun fire at the target: BulletGenerator aims at the point 8 units
 		// deep under the finger held 90 px lower.
-		static Vector2 Aim(Vector3 target)
+		internal static Vector2 Aim(Vector3 target)
 		{
 			Transform cam = Camera.main.transform;
 			Vector3 chara = GameObject.FindWithTag("Character").transform.position, d = target - chara;

@@ -55,20 +55,6 @@ namespace Game.Tests
 			return shots;
 		}
 
-		/// The finger that turns the character toward a target: the gun aims at the point 8 units deep
-		/// under the finger held 90 px lower, at the height 0.6.
-		static Vector2 Aim(Vector3 target)
-		{
-			Transform cam = Camera.main.transform;
-			Vector3 c = GameObject.FindWithTag("Character").transform.position, d = target - c;
-			d.y = 0;
-			d = d.normalized;
-			var p = new Vector3(c.x, 0.6f, c.z);
-			p += d * ((8f - Vector3.Dot(p - cam.position, cam.forward)) / Vector3.Dot(d, cam.forward));
-			Vector3 s = Camera.main.WorldToScreenPoint(p);
-			return new Vector2(s.x, s.y - 90f);
-		}
-
 		[Fact]
 		public void Tap_InShootMode_FiresTowardThePoint_BulletFallsAndReturnsToThePool_ButtonTapFiresNothing()
 		{
@@ -217,7 +203,7 @@ namespace Game.Tests
 			void Hit(Component target)
 			{
 				float hp = Hp(target);
-				var shot = Assert.Single(Fire(Aim(target.transform.position), 0)).b;
+				var shot = Assert.Single(Fire(Driver.Aim(target.transform.position), 0)).b;
 				for (int i = 0; i < 50 && shot.gameObject.activeSelf; i++) host.Frames(1);
 				Assert.Equal(hp - 2f, Hp(target), 3);
 				Assert.False(shot.gameObject.activeSelf);
