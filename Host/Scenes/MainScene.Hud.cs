@@ -1,6 +1,6 @@
-// HUD needs (from MainScene.cs, all there): railGenerator, bulletGenerator, cart, mapGenerator, sun and
+// HUD needs (from MainScene.cs, all there): railGenerator, bulletGenerator, carts, mapGenerator, sun and
 // the camera tagged MainCamera. Hud() runs after World() and links both ways in Link(): the world's
-// sc_ScoreScript, sc_LifeScript (Build copies them to the other carts), sc_BulletCounterScript,
+// carts' sc_ScoreScript and sc_LifeScript, sc_BulletCounterScript, the aim marker,
 // sc_RailCounterScript and sc_UIScript; it adds BlurOptimized to the camera (Bloom is World's).
 using System.Collections.Generic;
 using System.Linq;
@@ -147,9 +147,13 @@ namespace Host
 			ui.sc_BulletGenerator = bulletGenerator;
 			bulletGenerator.sc_BulletCounterScript = bulletCounter;
 			railGenerator.sc_RailCounterScript = railCounter;
-			cart.sc_ScoreScript = score;
-			cart.sc_LifeScript = life;
+			foreach (var c in carts) { c.sc_ScoreScript = score; c.sc_LifeScript = life; }
 			mapGenerator.sc_UIScript = ui;
+			// The aim marker on the Canvas that BulletGenerator moves.
+			var marker = new GameObject("ShootingMarker", typeof(RectTransform));
+			marker.transform.SetParent(ui.transform, false);
+			marker.SetActive(false);
+			bulletGenerator.transf_ShootingMarker = (RectTransform)marker.transform;
 		}
 	}
 }

@@ -9,11 +9,10 @@ namespace Host
 	static partial class MainScene
 	{
 		// What the HUD links to (MainScene.Hud.cs). There is one cart per character (CharacterManager
-		// keeps the one chosen, by name order); cart is the first, carts all of them.
+		// keeps the one chosen, by name order).
 		internal static RailGenerator railGenerator;
 		internal static BulletGenerator bulletGenerator;
 		internal static MapGenerator mapGenerator;
-		internal static CartController cart;
 		internal static CartController[] carts;
 		internal static Light sun;
 		internal static HPbarControllerScript hp;
@@ -26,16 +25,6 @@ namespace Host
 			Common.Loader();
 			World();
 			Hud();
-			// Hud's Link sets the HUD counters on the first cart; every cart needs them.
-			foreach (var c in carts) { c.sc_ScoreScript = cart.sc_ScoreScript; c.sc_LifeScript = cart.sc_LifeScript; }
-			// The aim marker on the Canvas that BulletGenerator moves, unless Hud() made it.
-			if (bulletGenerator.transf_ShootingMarker == null)
-			{
-				var marker = new GameObject("ShootingMarker", typeof(RectTransform));
-				marker.transform.SetParent(GameObject.FindWithTag("Canvas").transform, false);
-				marker.SetActive(false);
-				bulletGenerator.transf_ShootingMarker = (RectTransform)marker.transform;
-			}
 		}
 
 		static void World()
@@ -122,7 +111,6 @@ namespace Host
 					cc.mask_Rail = 1 << LayerMask.NameToLayer("Rail");
 				});
 			}).ToArray();
-			cart = carts[0];
 		}
 
 		/// A ground tile: a column whose top is at y 0 when placed at the height MapGenerator gives it.
