@@ -12,7 +12,7 @@ public class PaymentManager : MonoBehaviour {
 	public static PaymentManager instance;
 
 	// ストアの商品ID
-	private const string PRODUCT_MUNYO = "munyo";
+	private const string PRODUCT_MUNYO = "hidden_character";
 	private const string PRODUCT_DELETE_ADS = "delete_ads";
 
 	// UnityAdsScript と同じキー

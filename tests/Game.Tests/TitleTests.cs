@@ -245,7 +245,7 @@ namespace Game.Tests
 			host.Click("TitleUIScript.OnShowBuyCharacterWindow");
 			host.Click("TitleUIScript.OnBuyNewCharacterButton");
 			host.Click("TitleUIScript.OnRestoreButton");
-			Assert.Contains("[store] purchase munyo: not paid", host.log);
+			Assert.Contains("[store] purchase hidden_character: not paid", host.log);
 			Assert.False(CharacterManager.instance.CheckEnableCharacter(2));
 			Assert.True(UI.go_BuyCharacterWindow.activeSelf && UI.go_BuyCharacterButton.activeSelf);
 			host.Click("TitleUIScript.OnCloseBuyCharacterWindow");
