@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using Xunit;
 
@@ -20,9 +21,11 @@ namespace Game.Tests
 			return host;
 		}
 
+		/// A script that threw during the test fails it, as a red line in the engine's console would.
 		public void Dispose()
 		{
 			if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true);
+			Assert.Empty(UnityEngine.Engine.errors.Select(e => e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n').FirstOrDefault()));
 		}
 	}
 }
