@@ -19,6 +19,8 @@ namespace Host
 		public bool Quit => Engine.quitRequested;
 		string lastScene;
 		int lastLoad;
+		/// How many one-shots of each sound effect source the last `show` printed.
+		readonly Dictionary<AudioSource, int> heard = new Dictionary<AudioSource, int>();
 
 		public Shell(string dataDir = null)
 		{
@@ -86,18 +88,48 @@ namespace Host
 		/// Where a finger would touch to point at a world position through the main camera.
 		public Vector2 ScreenOf(Vector3 world) => Camera.main.WorldToScreenPoint(world);
 
-		/// Calls a public method of a script in the loaded scene, as a UI button's onClick does.
+		/// The play field's scripts whose calls the README's shortcuts make without a button.
+		static readonly HashSet<string> Open = new HashSet<string> { "EnemyGenerator", "PropGenerator", "ItemGenerator", "ChestScript", "ItemOrbScript",
+			"BonusCoinBagScript", "CartController", "BulletGenerator", "BossController", "StageManager", "CameraController", "AudioManager" };
+
+		/// Presses the button of the scene that makes this call, and so runs that button's whole list of calls;
+		/// only a button that is on screen and interactable can be pressed. A call that no button makes is
+		/// open only for the play field's scripts and for getters.
 		public object Click(string target, params string[] args)
 		{
 			string[] parts = target.Split('.');
 			var type = typeof(Loader).Assembly.GetType(parts[0]) ?? throw new ArgumentException("No script " + parts[0]);
-			var obj = Find(type) ?? throw new ArgumentException("No " + parts[0] + " in the scene");
-			var m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-				.First(x => x.Name == parts[1] && x.GetParameters().Length == args.Length);
-			var values = m.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
-			object result = m.Invoke(m.IsStatic ? null : obj, values);
+			bool Makes(Call c, bool withArgs) => c.Script == type && c.Method == parts[1] && (!withArgs || c.Args.SequenceEqual(args, StringComparer.OrdinalIgnoreCase));
+			var presses = Engine.All().SelectMany(g => g.GetComponents<Press>()).Where(p => p.calls.Any(c => Makes(c, false))).ToList();
+			object result = null;
+			if (presses.Count > 0)
+			{
+				var exact = presses.Where(p => p.calls.Any(c => Makes(c, true))).ToList();
+				var press = exact.FirstOrDefault(p => p.gameObject.activeInHierarchy && !SlidOut(p.gameObject) && p.GetComponent<Button>().interactable);
+				if (press == null)
+				{
+					Print(exact.Count == 0 ? "no button calls " + string.Join(" ", args.Prepend(target)) : "cannot press " + exact[0].name);
+					return null;
+				}
+				foreach (var c in press.calls) Invoke(c.Script, c.Target, c.Method, c.Args);
+			}
+			else if (parts[1].StartsWith("get_") || Open.Contains(parts[0])) result = Invoke(type, null, parts[1], args);
+			else
+			{
+				Print("no button calls " + target);
+				return null;
+			}
 			Frames(1);
 			return result;
+		}
+
+		static object Invoke(Type type, Component target, string method, string[] args)
+		{
+			var obj = target ?? Find(type) ?? throw new ArgumentException("No " + type.Name + " in the scene");
+			var m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+				.First(x => x.Name == method && x.GetParameters().Length == args.Length);
+			var values = m.GetParameters().Select((p, i) => Parse(args[i], p.ParameterType)).ToArray();
+			return m.Invoke(m.IsStatic ? null : obj, values);
 		}
 
 		public static Component Find(Type type)
@@ -132,7 +164,7 @@ namespace Host
 					case "hold": Hold(F(w[1]), F(w[2]), F(w[3])); break;
 					case "touch":
 						Vector2 p = ScreenOf(new Vector3(F(w[1]), w.Length > 3 ? F(w[3]) : 0f, F(w[2])));
-						Hold(p.x, p.y, 0.1f);
+						Hold(p.x, p.y, w.Length > 4 ? F(w[4]) : 0.1f);
 						break;
 					case "swipe":
 						var c = new Vector3(Screen.width / 2f, Screen.height / 2f);
@@ -185,6 +217,13 @@ namespace Host
 			{
 				var bgm = AudioManager.instance.source_BGM;
 				Print($"  music: {bgm.clip?.name ?? "-"} {(bgm.isPlaying ? "playing" : "stopped")} volume {bgm.volume:0.00}{(bgm.mute ? " muted" : "")}");
+				var played = new List<string>();
+				foreach (var se in new[] { AudioManager.instance.source_SE, AudioManager.instance.source_Rail, AudioManager.instance.source_Charge })
+				{
+					for (int i = heard.GetValueOrDefault(se); i < se.oneShots.Count; i++) played.Add($"{se.oneShots[i]} {se.oneShotVolumes[i]:0.00}");
+					heard[se] = se.oneShots.Count;
+				}
+				Print($"  sound effects{(AudioManager.instance.source_SE.mute ? " (muted)" : "")}: {(played.Count > 0 ? string.Join(", ", played) : "-")}");
 			}
 			var hud = new List<string>();
 			if (Find<LifeScript>() is LifeScript life) hud.Add("life " + life.CurrentLifePoint());

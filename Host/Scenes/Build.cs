@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -60,5 +63,37 @@ namespace Host
 
 		/// A UI child with a Text.
 		public static Text Text(this GameObject g, string name, string text = "") => g.Child(name).Add<Text>(t => t.text = text);
+
+		/// Gives a button one more list of calls that a press makes: its onClick, or an event trigger's
+		/// pointer down or up. Adds the Button when it has none.
+		public static GameObject OnClick(this GameObject g, params Call[] calls)
+		{
+			if (g.GetComponent<Button>() == null) g.Add<Button>();
+			g.Add<Press>().calls.AddRange(calls);
+			return g;
+		}
+
+		/// The settings buttons of the title's and the pause screens, each calling the method of its setting.
+		public static void SettingButtons(Component ui, Image mute, Image lowBattery, Text quality, Text buttonPos)
+		{
+			mute.gameObject.OnClick(Call(ui, "MuteSetting"));
+			lowBattery.gameObject.OnClick(Call(ui, "LowBatterySetting"));
+			quality.gameObject.OnClick(Call(ui, "GraphicQualitySetting"));
+			buttonPos.gameObject.OnClick(Call(ui, "ChangeButtonPos"));
+		}
+
+		/// A call to a public method of that script; the typed arguments as `click` takes them.
+		public static Call Call(Component target, string method, params object[] args) => new Call(target.GetType(), target, method, Args(args));
+		/// A call to the script of that type that is in the scene when the button is pressed (a manager kept across scenes).
+		public static Call Call<T>(string method, params object[] args) where T : Component => new Call(typeof(T), null, method, Args(args));
+		static string[] Args(object[] args) => args.Select(a => Convert.ToString(a, CultureInfo.InvariantCulture)).ToArray();
+	}
+
+	record Call(Type Script, Component Target, string Method, string[] Args);
+
+	/// One list of calls of a button, as a scene file holds it; a button may hold several (pointer down and up).
+	class Press : MonoBehaviour
+	{
+		public readonly List<Call> calls = new List<Call>();
 	}
 }

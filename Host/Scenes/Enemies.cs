@@ -20,7 +20,9 @@ namespace Host
 				e.pf_Enemy_Penguin = Enemy<Enemy_PenguinScript>("Penguin", 0.6f, 0.6f, 0f);
 				e.pf_Enemy_Cannon = Enemy<Enemy_CannonScript>("Cannon", 0.8f, 0.8f, 0.4f);
 				((GameObject)e.pf_Enemy_Cannon).Child("Enemy_Cannon", at: new Vector3(0f, 0.4f, 0f)).Child("Nozzle", at: new Vector3(0f, 0f, 0.5f));
-				e.pf_Enemy_Scarecrow = Enemy<Enemy_ScarecrowScript>("Scarecrow", 0.6f, 1.2f, 0.6f).Clip("Move_t", Vector3.forward, 0.8f);
+				// Its attack swings it a cell at the cart it faces, into its body, and back.
+				e.pf_Enemy_Scarecrow = Enemy<Enemy_ScarecrowScript>("Scarecrow", 0.6f, 1.2f, 0.6f).Clip("Move_t", Vector3.forward, 0.8f)
+					.Clip("Attack_t", Vector3.forward, 0.25f).Clip("Attack_t", Vector3.back, 0.25f);
 				var bombman = Enemy<Enemy_BombmanScript>("Bombman", 0.7f, 0.8f, 0.4f).Clip("Move_t", Vector3.forward, 0.6f);
 				bombman.Add<MeshRenderer>(r => r.sharedMaterial = new Material("Bombman"));
 				bombman.GetComponent<Enemy_BombmanScript>().mat_BombmanExplosion = new Material("BombmanExplosion");

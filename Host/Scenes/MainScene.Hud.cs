@@ -94,6 +94,25 @@ namespace Host
 				u.color_StageNames_Outline = Enumerable.Repeat(Color.black, 7).ToArray();
 			});
 			timer.GetComponent<UITimerScript>().sc_UIScript = ui;
+
+			// What each button's press calls, as the scene's onClick lists; the buttons of no field sit in their window.
+			foreach (var b in new[] { ui.go_RailModeButton_L, ui.go_ShootModeButton_L, ui.go_RailModeButton_R, ui.go_ShootModeButton_R })
+				b.OnClick(B.Call(ui, "SwitchMode"));
+			foreach (var b in new[] { ui.go_PauseButton_L, ui.go_PauseButton_R, pause.Child("ContinueButton") })
+				b.OnClick(B.Call(ui, "OnPauseButton"));
+			B.SettingButtons(ui, ui.im_MuteButton, ui.im_LowBatteryButton, ui.tx_GraphicQualityText, ui.tx_ButtonPosText);
+			pause.Child("RestartButton").OnClick(B.Call(ui, "RestartGame"));
+			pause.Child("TitleButton").OnClick(B.Call(ui, "BackTitle"));
+			ui.go_TwitterButton.OnClick(B.Call(ui, "OnSocialButton", 0));
+			ui.go_FaceBookButton.OnClick(B.Call(ui, "OnSocialButton", 1));
+			ui.go_SocialShareButton.OnClick(B.Call(ui, "OnSocialButton", 2));
+			ui.go_BackTitleButton.OnClick(B.Call(ui, "OnBackTitleButton"));
+			ui.go_PlayAgainButton.OnClick(B.Call(ui, "OnPlayAgainButton"));
+			shot.OnClick(B.Call(ui, "HideScreenShot"));
+			book.Child("CloseButton").OnClick(B.Call(ui, "HideIllustratedBook"));
+			ui.go_CoinAdsWindow.Child("PlayButton").OnClick(B.Call(ui, "PlayCoinAds"));
+			ui.go_CoinAdsWindow.Child("CloseButton").OnClick(B.Call(ui, "HideCoinAdsWindow"));
+			adsCount.Child("DeleteAdsButton").OnClick(B.Call(ui, "OnDeleteAdsButton"));
 			Link();
 		}
 

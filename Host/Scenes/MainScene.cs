@@ -88,7 +88,7 @@ namespace Host
 				c.Add<BoxCollider>(b => { b.size = new Vector3(0.5f, 0.5f, 0.5f); b.center = new Vector3(0, 0.25f, 0); });
 				c.Body(gravity: true);
 				c.Child("Prtcl_position", at: new Vector3(0, 0.1f, -0.3f));
-				var barrier = c.Child("Barrier", layer: "Barrier", active: false).Sphere(0.6f, true);
+				var barrier = c.Child("Barrier", layer: "Barrier", active: false).Sphere(0.5f, true);
 				var chara = c.Child("Character", tag: "Character", at: new Vector3(0, 0.3f, 0));
 				chara.Add<MeshRenderer>(r => r.material = normal);
 				var guns = Enumerable.Range(0, 8).Select(g =>

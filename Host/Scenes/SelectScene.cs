@@ -25,8 +25,9 @@ namespace Host
 			B.Obj("SelectCharacter").Add<SelectCharacterScript>(s =>
 			{
 				s.list_Character = Enumerable.Range(0, 6).Select(i => B.Obj("Chara_" + i, at: new Vector3(i, 0f, 0f))).ToList();
-				s.rightButton = Arrow("RightButton");
-				s.leftButton = Arrow("LeftButton");
+				s.rightButton = Arrow("RightButton").OnClick(B.Call(s, "Move", 1));
+				s.leftButton = Arrow("LeftButton").OnClick(B.Call(s, "Move", -1));
+				canvas.Child("SelectButton").OnClick(B.Call(s, "OnSelectButton"));
 			});
 		}
 	}

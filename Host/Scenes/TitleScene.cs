@@ -169,7 +169,7 @@ namespace Host
 				u.sc_CharacterSpotsScript = spots;
 				u.sc_GunListScript = guns;
 			});
-			canvas.Add<TitleUnityAdsScript>(a =>
+			var ads = canvas.Add<TitleUnityAdsScript>(a =>
 			{
 				a.go_TitleAdsWindow = c.Child("TitleAdsWindow", active: false);
 				a.sc_TitleUIScript = ui;
@@ -186,6 +186,36 @@ namespace Host
 			title.sc_CharacterSpotsScript = tcs.sc_CharacterSpotsScript = spots;
 			title.sc_TitleCharacterScript = tcs;
 			tcs.sc_TitleUIScript = ui;
+
+			// What each button's press calls, as the scene's onClick lists; the buttons of no field sit in their window.
+			ui.go_StartButton.OnClick(B.Call(ui, "OnStartButton"), B.Call(ads, "StartGame"));
+			ui.button_LevelUp.gameObject.OnClick(B.Call(ui, "ShowLevelUpWindow"));
+			ui.button_Setting.gameObject.OnClick(B.Call(ui, "ShowSettingWindow"));
+			levelUp.Child("BackButton").OnClick(B.Call(ui, "HideLevelUpWindow"));
+			for (int i = 0; i < Weapons.Length; i++) weaponList.transform.Find(Weapons[i]).gameObject.OnClick(B.Call(ui, "OnChooseWeaponButton", i));
+			ok.OnClick(B.Call(ui, "OnOKLevelUpButton"));
+			detail.Child("CancelButton").OnClick(B.Call(ui, "OnCancelLevelUpButton"));
+			for (int i = 0; i < guns.array_GunButton.Length; i++)
+				guns.array_GunButton[i].gameObject.OnClick(B.Call<WeaponLevelManager>("set_UsingGunNumer", i), B.Call(tcs, "SetSelectedGun", i));
+			B.SettingButtons(ui, ui.im_MuteButton, ui.im_LowBatteryButton, ui.tx_GraphicQualityText, ui.tx_ButtonPosText);
+			ui.go_RestoreButton.OnClick(B.Call(ui, "OnRestoreButton"));
+			setting.Child("CreditButton").OnClick(B.Call(ui, "OnCreditButton"));
+			setting.Child("BackButton").OnClick(B.Call(ui, "HideSettingWindow"));
+			ui.go_CreditWindow.Child("CloseButton").OnClick(B.Call(ui, "HideCreditWindow"));
+			c.Child("TutorialButton").OnClick(B.Call(ui, "ShowTutorial"));
+			ui.tx_NextTutorialButton.transform.parent.gameObject.OnClick(B.Call(ui, "NextTutorial"));
+			ui.go_BackTutorialButton.OnClick(B.Call(ui, "BackTutorial"));
+			c.Child("IllustratedBookButton").OnClick(B.Call(ui, "OnShowIllustratedBook"));
+			ui.go_NextPageButton.OnClick(B.Call(ui, "OnNextPageButton"));
+			ui.go_PrePageButton.OnClick(B.Call(ui, "OnPrePageButton"));
+			book.Child("CloseButton").OnClick(B.Call(ui, "HideIllustratedBook"));
+			ui.go_DetailButton.OnClick(B.Call(ui, "OnShowUnlockDetailButton"));
+			unlock.Child("CloseButton").OnClick(B.Call(ui, "OnCloseUnlockDetailWindow"));
+			ui.go_BuyCharacterButton.OnClick(B.Call(ui, "OnShowBuyCharacterWindow"));
+			ui.go_BuyCharacterWindow.Child("BuyButton").OnClick(B.Call(ui, "OnBuyNewCharacterButton"));
+			ui.go_BuyCharacterWindow.Child("CloseButton").OnClick(B.Call(ui, "OnCloseBuyCharacterWindow"));
+			ads.go_TitleAdsWindow.Child("GetCoinButton").OnClick(B.Call(ads, "OnGetCoinButton"));
+			ads.go_TitleAdsWindow.Child("CancelButton").OnClick(B.Call(ads, "OnCancelCoinButton"));
 		}
 
 		static GameObject Button(GameObject parent, string name, bool active = true)

@@ -101,6 +101,18 @@ namespace Host
 			manager.go_ShowTalkBabbleButton = canvas.Child("ShowTalkBabbleButton", active: false);
 			manager.go_FadePanel = fade;
 
+			// What each button's press calls, as the scene's lists; a mode button holds while pressed (pointer down, then up).
+			foreach (var (b, m) in new[] { (ui.go_RailModeButton_L, "RailModeSwitch"), (ui.go_RailModeButton_R, "RailModeSwitch"), (ui.go_ShootModeButton_L, "ShootModeSwitch"), (ui.go_ShootModeButton_R, "ShootModeSwitch") })
+				b.OnClick(B.Call(ui, m, true)).OnClick(B.Call(ui, m, false));
+			foreach (var b in new[] { ui.go_PauseButton_L, ui.go_PauseButton_R, pause.Child("ContinueButton") })
+				b.OnClick(B.Call(ui, "OnPauseButton"));
+			B.SettingButtons(ui, ui.im_MuteButton, ui.im_LowBatteryButton, ui.tx_GraphicQualityText, ui.tx_ButtonPosText);
+			manager.go_NextBabbleButton.OnClick(B.Call(manager, "OnNextBabbleButton"));
+			manager.go_BackBabbleButton.OnClick(B.Call(manager, "OnBackBabbleButton"));
+			manager.go_ShowTalkBabbleButton.OnClick(B.Call(manager, "OnShowTalkBabbleButton"));
+			// the last talk, at the finish: its next button plays the lesson again, this one ends the tutorial
+			manager.array_TalkBabbleTexts[17].Child("FinishButton").OnClick(B.Call(manager, "FinishTutorial"));
+
 			// the 3D counters that follow the camera: one object per digit value (and per heart state)
 			B.Obj("Score", null, "Score").Add<ScoreScript>(s =>
 			{

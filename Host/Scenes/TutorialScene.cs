@@ -130,7 +130,7 @@ namespace Host
 		/// What each lesson sets: check points ahead of the cart, and the props, enemy and items still to come.
 		/// Lesson 0 shoots a tree, a red and a purple mushroom (arrows 1..3) at check point 1 and picks up 10 rails
 		/// on the way; 1 picks up 30 rails on its guided rails; 2 picks up 10; 3 breaks a tree; 4 the rabbit
-		/// (arrow 4); 5 breaks the orb for the invisible item; 6 breaks two trees; 7 the bench, then the finish.
+		/// (arrow 4) and picks up 30; 5 breaks the orb for the invisible item; 6 breaks two trees; 7 the bench, then the finish.
 		static void Lessons(int lesson)
 		{
 			foreach (var cp in CheckPoints.Where(p => p.n > lesson + 1 || p.n == 1 && lesson == 0))
@@ -158,6 +158,7 @@ namespace Host
 				rabbit.Add<BoxCollider>(c => { c.center = new Vector3(0, 0.4f, 0); c.size = new Vector3(0.6f, 0.6f, 0.6f); });
 				rabbit.Add<Animator>();
 				rabbit.Add<TutorialEnemyScript>(e => e.checkDestroyed = true);
+				RailItem(0, 31, 30);   // enough for the later lessons when the tutorial is played in one go
 			}
 			if (lesson <= 5) Orb(0, 35);
 			if (lesson <= 6) { Prop("Tree", -1, 45, 0); Prop("Tree", -1, 46, 0); }

@@ -15,8 +15,9 @@ namespace UnityEngine
 		public bool mute, loop;
 		bool playing, paused;
 		float oneShotEnd = -1f;
-		/// The clips played as one-shots, newest last.
+		/// The clips played as one-shots, newest last, and the volume each played at.
 		[System.NonSerialized] public readonly List<string> oneShots = new List<string>();
+		[System.NonSerialized] public readonly List<float> oneShotVolumes = new List<float>();
 		/// True while the clip plays, and while a one-shot still sounds.
 		public bool isPlaying => playing || Time.time < oneShotEnd;
 		public void Play() { playing = true; paused = false; }
@@ -27,6 +28,7 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip c, float volumeScale)
 		{
 			oneShots.Add(c?.name);
+			oneShotVolumes.Add(volume * volumeScale);
 			if (c != null) oneShotEnd = Mathf.Max(oneShotEnd, Time.time + c.length);
 		}
 	}
@@ -120,25 +122,29 @@ namespace UnityEngine
 				if (e.trigger == name)
 					foreach (var b in GetComponents<MonoBehaviour>())
 						if (Engine.Method(b.GetType(), e.method) != null) Engine.invokes.Add((b, e.method, Time.time + e.delay));
-			var m = motions.Find(x => x.trigger == name);
+			var parts = motions.FindAll(x => x.trigger == name);
 			var owner = GetComponent<MonoBehaviour>();
-			if (m.trigger == null || owner == null) return;
+			if (parts.Count == 0 || owner == null) return;
 			StopMotion();
-			Engine.StartCoroutine(owner, Motion(m.move, m.time, m.method, m.arg), "(Animator)");
+			Engine.StartCoroutine(owner, Motion(parts), "(Animator)");
 		}
 		/// Root motion of the clips: setting the trigger moves the object by `move` (in its own axes)
-		/// over `time` seconds, then sends `method` (if any) with its float, as an event at the clip's end.
+		/// over `time` seconds, then sends `method` (if any) with its float, as an event at the clip's end;
+		/// a clip of several parts plays them in turn.
 		public readonly List<(string trigger, Vector3 move, float time, string method, float arg)> motions = new List<(string, Vector3, float, string, float)>();
-		System.Collections.IEnumerator Motion(Vector3 move, float time, string method, float arg)
+		System.Collections.IEnumerator Motion(List<(string trigger, Vector3 move, float time, string method, float arg)> parts)
 		{
-			for (float t = 0f; t < time; )
+			foreach (var (_, move, time, method, arg) in parts)
 			{
-				yield return null;
-				float dt = Mathf.Min(Time.deltaTime, time - t);
-				t += dt;
-				transform.Translate(move * (dt / time));
+				for (float t = 0f; t < time; )
+				{
+					yield return null;
+					float dt = Mathf.Min(Time.deltaTime, time - t);
+					t += dt;
+					transform.Translate(move * (dt / time));
+				}
+				if (method != null) gameObject.SendMessage(method, arg);
 			}
-			if (method != null) gameObject.SendMessage(method, arg);
 		}
 		void StopMotion() => Engine.coroutines.RemoveAll(c => c.method == "(Animator)" && c.owner.gameObject == gameObject);
 		public void SetBool(string name, bool value) => bools[name] = value;

@@ -64,7 +64,7 @@ namespace Game.Tests
 
 			// The charge brings it close when the bomb goes off.
 			Act("attack");
-			host.Run("click BombScript.SetPlayerBomb");
+			Shell.Find<BombScript>().SetPlayerBomb();
 			host.Wait(1.1f);
 			Assert.Equal(965f, BossBar);
 

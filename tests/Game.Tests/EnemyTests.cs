@@ -54,7 +54,6 @@ namespace Game.Tests
 			Spawn("Priest", "-1,0,5");
 			Spawn("Rafflesia", "-2,0,4");
 			Spawn("Bombman", "1,0,1");
-			Spawn("Scarecrow", "0,0,1");
 			Spawn("Shellfish", "2,0,2");
 			var shots = new[] { typeof(EnemyBulletScript), typeof(CannonBulletScript), typeof(FireballScript), typeof(LightBallScript), typeof(RafflesiaPoisonScript) };
 			var seen = new HashSet<Type>();
@@ -73,10 +72,23 @@ namespace Game.Tests
 			// while the cart blinks after another hit).
 			Assert.True(ghostShotZ < 0f);
 			Assert.True(blast);
-			Assert.Contains("Attack_t", Triggers<Enemy_ScarecrowScript>());
 			Assert.Equal("Defend_t", Triggers<Enemy_ShellfishScript>()[0]);
 			Assert.InRange(Cart.CheckPlayerLife(), 1, 5);
 			Assert.True(Particle("Prtcl_DamagePlayer").emitted >= 20);
+		}
+
+		[Theory]
+		[InlineData(null, 5)]
+		[InlineData("EnableInvisible", 6)]
+		[InlineData("EnableBarrier", 6)]
+		public void Scarecrow_ItsAttackSwingsIntoTheCartRidingBy_CostsALifeUnlessInvisibleOrShielded(string guard, int life)
+		{
+			Main();
+			if (guard != null) host.Run("click CartController." + guard);
+			Spawn("Scarecrow", "1,0,-1.5");
+			host.Wait(1.6f);
+			Assert.Equal("Attack_t", Assert.Single(Triggers<Enemy_ScarecrowScript>()));
+			Assert.Equal(life, Cart.CheckPlayerLife());
 		}
 
 		[Fact]
@@ -122,14 +134,14 @@ namespace Game.Tests
 			// Below is no path (the row before the map's first), left neither: it hops right.
 			Assert.True(At(Assert.Single(Live<Enemy_RabbitScript>()), 2, 3));
 			Assert.Equal(new[] { 1, 3 }, new[] { map.GetMapListNum(3, 1), map.GetMapListNum(3, 2) });
-			host.Click("Enemy_RabbitScript.Damaged", "99");
+			Shell.Find<Enemy_RabbitScript>().Damaged(99);
 			Assert.Empty(Live<Enemy_RabbitScript>().Concat(Live<HPbarScript>()));
 			Assert.Equal(40, Particle("Prtcl_Death").emitted);
 			Assert.Equal(1, map.GetMapListNum(3, 2));
 
 			Spawn("Shellfish", "2,0,2");
 			host.Wait(0.6f);
-			host.Click("Enemy_ShellfishScript.Damaged", "5");
+			Shell.Find<Enemy_ShellfishScript>().Damaged(5);
 			Assert.Equal(new[] { 15f, 20f }, new[] { Shell.Find<HPbarScript>().nowHP, Shell.Find<HPbarScript>().maxHP });
 
 			Spawn("Seagull", "0,0,-3");

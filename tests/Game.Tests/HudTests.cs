@@ -49,11 +49,11 @@ namespace Game.Tests
 		{
 			Main();
 			int score = Shell.Find<ScoreScript>().GetNowScore();
-			host.Run("click ScoreScript.UpdateScore " + (305 - score));
-			host.Run("click LifeScript.LifePoint -3");
-			host.Run("click CoinCounterScript.UpdateCoin 42");
-			host.Run("click RailCounterScript.UpdateRail_UI -20");
-			host.Run("click BulletCounterScript.SetGun_UI 5 12");
+			Shell.Find<ScoreScript>().UpdateScore(305 - score);
+			Shell.Find<LifeScript>().LifePoint(-3);
+			Shell.Find<CoinCounterScript>().UpdateCoin(42);
+			Shell.Find<RailCounterScript>().UpdateRail_UI(-20);
+			Shell.Find<BulletCounterScript>().SetGun_UI(5, 12);
 			Assert.Equal("One_5 Ten_0 Hundred_3", Shown("Score"));
 			Assert.Equal("Life_1_Full Life_2_Half Life_3_Empty", Shown("LifeGage"));
 			Assert.Equal("One_2 Ten_4", Shown("CoinCounter"));
@@ -65,8 +65,8 @@ namespace Game.Tests
 			host.Run("click UIScript.SwitchMode");
 			Assert.True(On("Canvas/ShootModeButton_L") && !On("Canvas/RailModeButton_L") && UI.sc_BulletGenerator.SHOOT_MODE);
 
-			host.Run("click UIScript.ChangeStageFade");
-			host.Run("click UIScript.NewStage 5 2");
+			UI.ChangeStageFade();
+			UI.NewStage(5, 2);
 			Assert.Equal("てんくう", UI.go_StageName.GetComponent<Text>().text);
 			Assert.True(UI.go_FadePanel.activeSelf && UI.go_StageName.activeSelf);
 			host.Wait(2.1f);
@@ -126,8 +126,8 @@ namespace Game.Tests
 		{
 			Main("TotalScore=900 TotalCoins=10");
 			int score = Shell.Find<ScoreScript>().GetNowScore();
-			host.Run("click ScoreScript.UpdateScore " + (150 - score));
-			host.Run("click CoinCounterScript.UpdateCoin 20");
+			Shell.Find<ScoreScript>().UpdateScore(150 - score);
+			Shell.Find<CoinCounterScript>().UpdateCoin(20);
 			host.Run("click CartController.Damaged 6");
 			Until(() => UI.anim_GameOverWindow.triggers.Contains("ShowGO"), 1.5f);
 			Assert.Equal(new[] { 1050, 30 }, new[] { Pref("TotalScore"), Pref("TotalCoins") });
@@ -153,7 +153,7 @@ namespace Game.Tests
 			var said = new[] { "Derailment", "Water", "Obstacle", "Enemy", "Boss", "Unknown" }.Select(r =>
 			{
 				if (r != "Derailment") UI.SetDeathReason(r);
-				host.Run("click UIScript.OnSocialButton 0");
+				host.Run("click UIScript.OnSocialButton 2");
 				return host.log.Last(l => l.StartsWith("[share]")).Split('！')[0];
 			});
 			Assert.Equal(new[] { "脱線してしまった", "落っこちてしまった", "障害物にぶつかってしまった", "敵にやられてしまった", "ボスにやられてしまった", "ボスにやられてしまった" }.Select(s => "[share] text: クマむーにょは" + s), said);
@@ -163,7 +163,7 @@ namespace Game.Tests
 		public void AfterResult_PlayAgainAndRestartReloadMain_BackTitleShowsTheTotals()
 		{
 			Main();
-			host.Run("click CoinCounterScript.UpdateCoin 25");
+			Shell.Find<CoinCounterScript>().UpdateCoin(25);
 			DieAndTally();
 			host.Run("click UIScript.OnPlayAgainButton");
 			host.Wait(1.6f);
@@ -174,7 +174,7 @@ namespace Game.Tests
 			Assert.Equal(3, host.log.Count(l => l == "[scene] Main loaded"));
 			Assert.Equal(1f, Time.timeScale);
 			host.Wait(1.1f);
-			host.Run("click CoinCounterScript.UpdateCoin 15");
+			Shell.Find<CoinCounterScript>().UpdateCoin(15);
 			DieAndTally();
 			host.Run("click UIScript.OnBackTitleButton");
 			host.Wait(1.6f);
@@ -219,7 +219,7 @@ namespace Game.Tests
 		{
 			Main();
 			int score = Shell.Find<ScoreScript>().GetNowScore();
-			host.Run("click ScoreScript.UpdateScore " + (300 - score));
+			Shell.Find<ScoreScript>().UpdateScore(300 - score);
 			host.Run("click CartController.GameClear_StopCart");
 			host.Run("click CartController.GameClear_ShowWindow");
 			Assert.Equal(2, Pref("PlayCount"));
@@ -256,7 +256,7 @@ namespace Game.Tests
 			DieAndTally();
 			Assert.Contains("ShowSS", UI.anim_ScreenShot.triggers);
 			Assert.NotNull(UI.rim_ScreenShot.texture);
-			host.Run("click UIScript.OnSocialButton 0");
+			host.Run("click UIScript.OnSocialButton 2");
 			string image = Path.Combine(dataDir, "image.png");
 			Assert.Contains(host.log, l => l.StartsWith("[share] text: 縞むーにょは敵にやられてしまった！") && l.Contains("http://download.example/app") && l.EndsWith("| image: " + image));
 			Assert.True(File.Exists(image));

@@ -39,8 +39,8 @@ namespace Game.Tests
 			Main();
 			host.Run("click PropGenerator.Spawn Stone 0,0.05,0 2");
 			host.Run("click ChestScript.Init Normal 0,0,1");
-			host.Run("click MapGenerator.SetMapListNum 0 0 2");
-			host.Run("click MapGenerator.SetMapListNum 1 0 2");
+			Shell.Find<MapGenerator>().SetMapListNum(0, 0, 2);
+			Shell.Find<MapGenerator>().SetMapListNum(1, 0, 2);
 			var chest = Live<ChestScript>().Single(c => At(c, 0, 1));
 			float? firstBar = null;
 			Shoot(() => { firstBar ??= Bar("HPbar_Obj")?.nowHP; return !chest.GetComponent<Collider>().enabled; });
@@ -64,7 +64,7 @@ namespace Game.Tests
 		{
 			Main();
 			host.Run("click PropGenerator.SpawnMush RedMush 0,0,0 false");
-			host.Run("click MapGenerator.SetMapListNum 0 0 2");
+			Shell.Find<MapGenerator>().SetMapListNum(0, 0, 2);
 			host.Run("click PropGenerator.SpawnMush PurpleMush 1.5,0,-2 false");
 			Assert.True(Particle("Prtcl_PurpleMushSpore").isPlaying);
 			var red = Shell.Find<PropGenerator>().list_RedMush;
@@ -118,7 +118,7 @@ namespace Game.Tests
 			host.Run("touch 0 1");
 			host.Run("click CartController.Damaged 3");
 			host.Run("click PropGenerator.Spawn Stone 1.2,0.05,0.25 2");
-			host.Run("click MapGenerator.SetMapListNum 1 0 3");
+			Shell.Find<MapGenerator>().SetMapListNum(1, 0, 3);
 			var bomb = Shell.Find<PlayerBombScript>();
 			var checks = new (string item, Func<bool> done)[]
 			{
@@ -146,6 +146,18 @@ namespace Game.Tests
 			host.Wait(1f);
 			Assert.Equal(barrier - 1f, Bar("HPbar_Barrier").nowHP, 1);
 			Assert.True(Bar("HPbar_Invisible").nowHP < invisible);
+		}
+
+		[Fact]
+		public void Barrier_CoversTheCartsOwnCell_PassingBesideAnObstacleIsSafe_RidingIntoOneEndsTheRun()
+		{
+			Main();
+			host.Run("click PropGenerator.Spawn Stone 1,0.05,-2 20");
+			host.Run("click PropGenerator.Spawn Stone 0,0.05,-1 20");
+			host.Run("click CartController.EnableBarrier");
+			Until(() => Cart.transform.position.z > -2.1f);   // beside the first stone
+			Assert.Equal(6, Cart.CheckPlayerLife());
+			Until(() => Cart.CheckPlayerLife() == 0, 2f);
 		}
 
 		[Fact]

@@ -32,6 +32,7 @@ namespace Game.Tests
 			host.Click("TitleUIScript.OnStartButton");
 			host.Wait(2f);
 			Assert.Equal("Main", Application.loadedLevelName);
+			host.Wait(1.1f);   // the opening fade, then the mode buttons show
 			Ready();
 		}
 
@@ -211,7 +212,7 @@ namespace Game.Tests
 			Hit(At<ChestScript>(-2, -1));
 			Hit(At<PropScript>(-1, 0));
 			Hit(At<MushroomScript>(1, 0));
-			host.Run("click BossBulletScript.Init 0,0,-1 2 0.5");
+			Shell.Find<BossBulletScript>().Init(new Vector3(0, 0, -1), 2, 0.5f);
 			host.Wait(1f);
 			Hit(Shell.Find<BossBulletScript>());
 			// The coin bag rises 2 s after it is laid, for 2 s.

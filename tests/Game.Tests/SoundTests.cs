@@ -28,9 +28,9 @@ namespace Game.Tests
 
 			Start("Main");
 			Assert.Equal("MainBGM", Audio.source_BGM.clip.name);
-			host.Click("UIScript.OnPause");
+			Shell.Find<UIScript>().OnPause();
 			Assert.False(Audio.source_BGM.isPlaying);
-			host.Click("UIScript.OnPause");
+			Shell.Find<UIScript>().OnPause();
 			Assert.True(Audio.source_BGM.isPlaying);
 			host.Click("AudioManager.ControllBGM", "FadeOut");
 			host.Wait(1.4f);

@@ -121,10 +121,12 @@ namespace Game.Tests
 			host.Click("TitleUIScript.OnChooseWeaponButton", "1");
 			Assert.False(UI.button_OKLevelUp.interactable);
 			Assert.Equal(0.4f, UI.tx_OKLevelUp.color.a, 3);
+			host.Click("TitleUIScript.OnOKLevelUpButton");
+			Assert.Equal("cannot press OKButton", host.log.Last());
+			Assert.Equal((40, 1), (GameManager.instance.TotalCoins, Pref("Gun_2_Level")));
 
 			// A gun button of the list: saves the gun and shows it on the characters.
 			host.Click("WeaponLevelManager.set_UsingGunNumer", "1");
-			host.Click("TitleCharacterScript.SetSelectedGun", "1");
 			Assert.Equal(1, Pref("UsingGunNumber"));
 			Assert.True(Chara(0).Find("Gun_1").gameObject.activeSelf && !Chara(0).Find("Gun_0").gameObject.activeSelf);
 			host.Click("TitleUIScript.HideLevelUpWindow");
@@ -136,6 +138,8 @@ namespace Game.Tests
 		{
 			Saved("isClearTutorial=2 TotalCoins=5000");
 			Assert.True(UI.go_LevelUpSign.activeSelf);
+			host.Click("TitleUIScript.ShowLevelUpWindow");
+			host.Wait(0.2f);
 			host.Click("TitleUIScript.OnChooseWeaponButton", "1");
 			Assert.False(UI.button_OKLevelUp.interactable);
 			Assert.Contains("おれんじラピッド", UI.tx_Requirement.text);
@@ -168,6 +172,8 @@ namespace Game.Tests
 			Start("Title");
 			Assert.True(UI.im_MuteButton.enabled && UI.im_LowBatteryButton.enabled && AudioManager.instance.source_SE.mute);
 			Assert.Equal("ふつう みぎ", UI.tx_GraphicQualityText.text + " " + UI.tx_ButtonPosText.text);
+			host.Click("TitleUIScript.ShowSettingWindow");
+			host.Wait(0.2f);
 			host.Click("TitleUIScript.MuteSetting");
 			Assert.False(UI.im_MuteButton.enabled || AudioManager.instance.source_BGM.mute);
 		}
@@ -202,6 +208,8 @@ namespace Game.Tests
 			Assert.True(UI.array_BookPages[2].activeSelf && !UI.array_BookPages[3].activeSelf && UI.go_NextPageButton.activeSelf);
 			Assert.Equal(new[] { "TurnPage", "TurnPage", "TurnPage", "TurnPage" }, AudioManager.instance.source_SE.oneShots);
 			host.Click("TitleUIScript.HideIllustratedBook");
+			host.Click("TitleUIScript.ShowSettingWindow");
+			host.Wait(0.2f);
 			host.Click("TitleUIScript.OnCreditButton");
 			Assert.True(UI.go_CreditWindow.activeSelf);
 			host.Click("TitleUIScript.HideCreditWindow");
@@ -226,13 +234,15 @@ namespace Game.Tests
 		[InlineData("TotalScore=0 TitleAdsCount=5", false, 5)]
 		[InlineData("TotalScore=500", false, 1)]
 		[InlineData("TotalScore=500 TitleAdsCount=9", true, 10)]
-		public void AdOffer_NeedsAFinishedRunAndASecondVisit_CancelStartsTheCountAgain(string prefs, bool offered, int count)
+		public void AdOffer_NeedsAFinishedRunAndASecondVisit_StartingARunDeclinesIt(string prefs, bool offered, int count)
 		{
 			Saved("isClearTutorial=2 " + prefs);
 			Assert.Equal(offered, Shell.Find<TitleUnityAdsScript>().go_TitleAdsWindow.activeSelf);
 			Assert.Equal(count, Pref("TitleAdsCount"));
-			host.Click("TitleUnityAdsScript.OnCancelCoinButton");
-			Assert.Equal(0, Pref("TitleAdsCount"));
+			// The start button declines an open offer, which starts the count again.
+			host.Click("TitleUIScript.OnStartButton");
+			Assert.Equal(offered ? 0 : count, Pref("TitleAdsCount"));
+			Assert.False(Shell.Find<TitleUnityAdsScript>().go_TitleAdsWindow.activeSelf);
 		}
 
 		[Fact]
@@ -242,9 +252,12 @@ namespace Game.Tests
 			host.Run(Right);
 			host.Run(Right);
 			Assert.True(UI.go_BuyCharacterButton.activeSelf);
+			// Nothing typed gets past the store: the hidden start button, the manager's unlock.
+			host.Click("TitleUIScript.OnStartButton");
+			host.Click("CharacterManager.SetEnableCharacter", "2");
+			Assert.Equal(new[] { "cannot press StartButton", "no button calls CharacterManager.SetEnableCharacter" }, host.log.TakeLast(2));
 			host.Click("TitleUIScript.OnShowBuyCharacterWindow");
 			host.Click("TitleUIScript.OnBuyNewCharacterButton");
-			host.Click("TitleUIScript.OnRestoreButton");
 			Assert.Contains("[store] purchase hidden_character: not paid", host.log);
 			Assert.False(CharacterManager.instance.CheckEnableCharacter(2));
 			Assert.True(UI.go_BuyCharacterWindow.activeSelf && UI.go_BuyCharacterButton.activeSelf);
@@ -260,6 +273,7 @@ namespace Game.Tests
 			Saved("isClearTutorial=2");
 			host.Run(Right);
 			host.Run(Right);
+			host.Click("TitleUIScript.OnShowBuyCharacterWindow");
 			Store.answerPaid = true;
 			try { host.Click("TitleUIScript.OnBuyNewCharacterButton"); }
 			finally { Store.answerPaid = false; Store.purchased.Clear(); }

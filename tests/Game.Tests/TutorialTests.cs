@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -160,21 +161,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FinishingSetsTheTutorialClearedAndReturnsToTitle()
+		public void TheWholeTutorial_HasRailsEnoughInOneGo_AndItsFinishSetsItClearedAndReturnsToTitle()
 		{
-			Begin(7);
-			Next(2);
-			Lay("-2,50 -2,51 -2,52 -2,53 -1,53 0,53 0,54 0,55");
-			host.Wait(4f);
-			Shoot(0, 56.5f, 1.8f);
-			Lay("0,56 0,57 0,58 0,59 0,60");
-			WaitFor(() => Shown(16), 8);
-			Next();
-			Assert.True(Shown(17));
-			host.Run("click TutorialManager.FinishTutorial");
+			Start("Tutorial_0");
+			foreach (var line in File.ReadLines("TutorialPlaythrough.txt").Where(l => l.Length > 0 && !l.StartsWith("#")))
+			{
+				if (line == "click TutorialManager.FinishTutorial") Assert.True(Shown(17));
+				host.Run(line);
+			}
+			Assert.Equal(new[] { "[scene] Tutorial_0 loaded", "[scene] Title loaded" }, host.log.Where(l => l.StartsWith("[scene]")));
+			Assert.DoesNotContain(host.log, l => l.StartsWith("cannot press"));
 			Assert.Equal(1, GameManager.instance.isClearTutorial);
-			host.Wait(2.1f);
-			Assert.Equal("Title", Application.loadedLevelName);
 		}
 
 		[Fact]
