@@ -59,13 +59,14 @@ namespace Host
 
 		public void Wait(float seconds) => Frames(Mathf.Max(1, Mathf.RoundToInt(seconds / Engine.frameStep)));
 
-		/// A finger down for one frame and up the next; ui tells that it lands on a button.
-		public void Tap(float x, float y, bool ui = false) => Hold(x, y, 0f, ui);
+		/// A finger down for one frame and up the next; ui tells that it lands on a button, mouse that it is
+		/// a mouse button on a device with no touch.
+		public void Tap(float x, float y, bool ui = false, bool mouse = false) => Hold(x, y, 0f, ui, mouse);
 
-		public void Hold(float x, float y, float seconds, bool ui = false)
+		public void Hold(float x, float y, float seconds, bool ui = false, bool mouse = false)
 		{
 			EventSystem.pointerOverUI = ui;
-			Input.Press(new Vector2(x, y));
+			Input.Press(new Vector2(x, y), mouse);
 			Wait(seconds);
 			Input.Release();
 			Frames(1);
@@ -155,16 +156,18 @@ namespace Host
 		public void Run(string line)
 		{
 			string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			bool mouse = w[0] != "click" && w.Contains("mouse");
+			w = mouse ? w.Where(x => x != "mouse").ToArray() : w;
 			try
 			{
 				switch (w[0])
 				{
 					case "wait": Wait(F(w[1])); break;
-					case "tap": Tap(F(w[1]), F(w[2]), w.Length > 3 && w[3] == "ui"); break;
-					case "hold": Hold(F(w[1]), F(w[2]), F(w[3])); break;
+					case "tap": Tap(F(w[1]), F(w[2]), w.Length > 3 && w[3] == "ui", mouse); break;
+					case "hold": Hold(F(w[1]), F(w[2]), F(w[3]), false, mouse); break;
 					case "touch":
 						Vector2 p = ScreenOf(new Vector3(F(w[1]), w.Length > 3 ? F(w[3]) : 0f, F(w[2])));
-						Hold(p.x, p.y, w.Length > 4 ? F(w[4]) : 0.1f);
+						Hold(p.x, p.y, w.Length > 4 ? F(w[4]) : 0.1f, false, mouse);
 						break;
 					case "swipe":
 						var c = new Vector3(Screen.width / 2f, Screen.height / 2f);

@@ -392,23 +392,24 @@ namespace UnityEngine
 	/// Input that the start program sets each frame: one finger, which is also the mouse.
 	public static class Input
 	{
-		static bool held, down, up;
+		static bool held, down, up, mouse;
 		static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; private set; }
-		public static int touchCount => held || up ? 1 : 0;
+		public static int touchCount => !mouse && (held || up) ? 1 : 0;
 
-		public static void Press(Vector2 pos) { mousePosition = pos; down = !held; held = true; }
+		/// A finger goes down at pos; with mouse, the mouse button of a device that has no touch.
+		public static void Press(Vector2 pos, bool mouse = false) { Input.mouse = mouse; mousePosition = pos; down = !held; held = true; }
 		public static void Move(Vector2 pos) => mousePosition = pos;
 		public static void Release() { if (held) up = true; held = false; }
 		public static void KeyUp(KeyCode key) => keysUp.Add(key);
 		internal static void EndFrame() { down = false; up = false; keysUp.Clear(); }
-		internal static void Clear() { held = down = up = false; keysUp.Clear(); mousePosition = Vector3.zero; }
+		internal static void Clear() { held = down = up = mouse = false; keysUp.Clear(); mousePosition = Vector3.zero; }
 
 		public static bool GetMouseButton(int button) => button == 0 && held;
 		public static bool GetMouseButtonDown(int button) => button == 0 && down;
 		public static bool GetMouseButtonUp(int button) => button == 0 && up;
 		public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
-		public static Touch GetTouch(int index) => new Touch
+		public static Touch GetTouch(int index) => index >= touchCount ? throw new ArgumentException("Index out of bounds.") : new Touch
 		{
 			fingerId = index,
 			position = mousePosition,
