@@ -612,7 +612,7 @@ public class MapGenerator : MonoBehaviour {
 				}
 
 				// Spawn Prop
-				else if (propSpawnStart && obstacleInterval < 0 && Random.Range (0, obstacleProbability) == 0)
+				else if (propSpawnStart && obstacleInterval < 0 && (obstacleProbability <= 0 || Random.Range (0, obstacleProbability) == 0))
 				{
 					SetProp (new Vector3 (lastFieldXpos, 0, lastFieldZpos));
 					
@@ -1279,9 +1279,9 @@ public class MapGenerator : MonoBehaviour {
  					Xpos = lastFieldXpos-2;
 				}
 
-				if (GetMapListNum(rand,lastFieldXpos) == 4)  lastFieldZpos++;
+				int Zpos = (GetMapListNum(lastFieldZpos,Xpos) == 4) ? lastFieldZpos + 1 : lastFieldZpos;
 
-				go_BonusCoinBag.GetComponent<BonusCoinBagScript>().Init(new Vector3(Xpos,0, lastFieldZpos),totalStageNumber);
+				go_BonusCoinBag.GetComponent<BonusCoinBagScript>().Init(new Vector3(Xpos,0, Zpos),totalStageNumber);
 			}
 		}
 		

@@ -192,13 +192,13 @@ public class PropGenerator : MonoBehaviour {
 			{
 				int num;
 				// Retries random slots until an inactive one turns up; if all nine colored barrels
-				// are active this loop never ends.
+				// are active, prop is left empty and no barrel spawns.
 				do
 				{
 					num = Random.Range(0, list_Barrel_Colored.Count);
 				}
-				while(list_Barrel_Colored[num].activeSelf);
-				prop = list_Barrel_Colored[num];
+				while(list_Barrel_Colored[num].activeSelf && list_Barrel_Colored.Any(s => !s.activeSelf));
+				prop = list_Barrel_Colored[num].activeSelf ? null : list_Barrel_Colored[num];
 			}
 			if(prop)
 			{
@@ -210,21 +210,20 @@ public class PropGenerator : MonoBehaviour {
 				return false;
 			}
 		case "Parasol":
-			// Starts at a random slot from 0 to 8 and walks forward, wrapping after 8 back to 0;
-			// if all parasols are active this loop never ends.
-			int num2 = Random.Range(0,9);
+			// Starts at a random slot and walks forward, wrapping after the last back to 0; if all
+			// parasols are active, the walk stops and no parasol spawns.
+			int num2 = Random.Range(0,list_Parasol.Count);
 			do
 			{
 				prop = list_Parasol[num2++];
-				if(num2>8)
+				if(num2>=list_Parasol.Count)
 				{
 					num2 = 0;
 				}
 			}
-			while(prop.activeSelf);
-			// prop is already known to be an inactive list element here, so this branch always
-			// succeeds.
-			if(prop)
+			while(prop.activeSelf && list_Parasol.Any(s => !s.activeSelf));
+			// prop is still active here only when every parasol was active.
+			if(!prop.activeSelf)
 			{
 				prop.GetComponent<PropScript>().Init(name, pos, lifePoint, prtcl_Parasol);
 				return true;

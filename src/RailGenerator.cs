@@ -96,7 +96,7 @@ public class RailGenerator : MonoBehaviour
 
             if (Input.GetMouseButton(0)){
 
-                touchRay = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);
+                touchRay = Camera.main.ScreenPointToRay(Input.mousePosition);
 
                 RaycastHit hit;
 

@@ -75,11 +75,14 @@ public class RailGenerator_Tutorial : MonoBehaviour
         if(RAIL_MODE && !RAIL_MODE_CONTROLL){
             if (Input.GetMouseButton(0)){
                 // If the first touch is over UI, the second touch drives the ray. This lets one
-                // finger stay on a UI control while the other lays track.
-                if (!UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId)) {
-					touchRay = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);
-				} else {
+                // finger stay on a UI control while the other lays track; with no second touch,
+                // nothing is laid.
+                if (!UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.touchCount > 0 ? Input.GetTouch(0).fingerId : -1)) {
+					touchRay = Camera.main.ScreenPointToRay(Input.mousePosition);
+				} else if (Input.touchCount > 1) {
 					touchRay = Camera.main.ScreenPointToRay(Input.GetTouch(1).position);
+				} else {
+					return;
 				}
                 RaycastHit hit;
 				// Rays reach 30 units and only hit railRayHitLayer.

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -57,6 +58,25 @@ namespace Game.Tests
 			Assert.Equal((1, 1), (Map.GetMapListNum(0, 0), Map.GetMapListNum(1, 0)));
 			host.Wait(1.1f);
 			Assert.False(chest.activeSelf);
+		}
+
+		[Fact]
+		public void Props_AFullPool_RefusesTheNextOne()
+		{
+			Main();
+			var props = Shell.Find<PropGenerator>();
+			bool Spawn(string name)
+			{
+				var spawn = Task.Run(() => (bool)host.Click("PropGenerator.Spawn", name, "0,0.046,30", "6"));
+				Assert.True(spawn.Wait(5000), name + " spawn hangs");
+				return spawn.Result;
+			}
+			// Nine parasols, ten plain barrels and nine colored ones; the spawns past them report none.
+			for (int i = 0; i < 9; i++) Assert.True(Spawn("Parasol"));
+			Assert.False(Spawn("Parasol"));
+			for (int i = 0; i < 40; i++) Spawn("Barrel");
+			Assert.All(props.list_Barrel_Colored.Concat(props.list_Barrel_Normal), b => Assert.True(b.activeSelf));
+			Assert.False(Spawn("Barrel"));
 		}
 
 		[Fact]

@@ -54,6 +54,12 @@ namespace Game.Tests
 			Assert.Equal(1f, Time.timeScale);
 
 			Assert.Equal(new Vector3(0, 5), new Vector3(Arrow(0).transform.position.x, Arrow(0).transform.position.z));
+			// A finger on the rail mode button alone lays nothing.
+			host.Run("click TutorialUIScript.RailModeSwitch true");
+			var cell = host.ScreenOf(new Vector3(0, 0, 5));
+			host.Hold(cell.x, cell.y, 0.1f, ui: true);
+			host.Run("click TutorialUIScript.RailModeSwitch false");
+			Assert.Equal(10, Shell.Find<RailCounterScript>().RailCount);
 			Lay("0,5 0,6 0,7 0,8 0,9 0,10 0,11");
 			Assert.Equal(12f, Arrow(0).transform.position.z);   // the arrow walks ahead, lifted over the rail item
 			Assert.InRange(Arrow(0).transform.position.y, 1.15f, 1.45f);
