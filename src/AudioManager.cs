@@ -192,7 +192,7 @@ public class AudioManager : MonoBehaviour {
 	// SE 再生時の音量調整
 	public void PlaySE_Volume(string seName,float minusVolume){
 		// SE_Volume
-		source_SE.volume -= minusVolume;
+		source_SE.volume = DEFAULT_SE_VOLUME - minusVolume;
 		source_SE.PlayOneShot (dic_SE [seName]);
 		pre_SEName = seName;
 	}

@@ -54,14 +54,12 @@ public class FooCamera : MonoBehaviour {
         angle += rotationSpeedPerSec * Time.deltaTime;
         angle = Mathf.Repeat(angle, 360);
 
-		// Mathf.Sin takes radians, so wrapping at 360 is not one full period and the bob jumps
-		// when the wrap occurs.
+		// Mathf.Sin takes radians, so wrapping at 2 pi is one full period and the bob stays smooth.
 		sinWave += sinWaveSpeedPerSec * Time.deltaTime;
-		sinWave = Mathf.Repeat(sinWave, 360);
+		sinWave = Mathf.Repeat(sinWave, 2 * Mathf.PI);
 
-		// Orbits the world origin at radius distance, then offsets; the target is only looked at,
-		// not orbited.
-		transform.position = Quaternion.AngleAxis(angle, Vector3.up)
+		// Orbits the target at radius distance, then offsets, and looks at it.
+		transform.position = targetTransform.position + Quaternion.AngleAxis(angle, Vector3.up)
 			* (Vector3.forward * distance) + Mathf.Sin(sinWave) * (Vector3.up * altitude)
 			+ cameraOffset;
 

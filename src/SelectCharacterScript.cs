@@ -58,9 +58,7 @@ public class SelectCharacterScript : MonoBehaviour {
         if(num == 1 && characterNum < 5)
             characterNum += num;
         else if(num == -1){
-            // The left limit uses the camera's current x, not characterNum, so a fast tap while
-            // the camera is easing toward 0 can still step.
-            if(transf_Camera.position.x > 0)
+            if(characterNum > 0)
                 characterNum += num;
         }
         

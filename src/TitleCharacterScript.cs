@@ -67,9 +67,9 @@ public class TitleCharacterScript : MonoBehaviour {
     // Update is called once per frame
     void Update() {
         if (Input.GetMouseButtonDown(0)) {
-            // The UI check reads the first touch's fingerId, so it relies on a touch being present
-            // when the mouse button goes down.
-            if (!UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId)) {
+            // The UI check reads the first touch's fingerId, or the mouse pointer's -1 when no
+            // touch is present.
+            if (!UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.touchCount > 0 ? Input.GetTouch(0).fingerId : -1)) {
                 Ray cameraRay = Camera.main.ScreenPointToRay(Input.mousePosition);
                 RaycastHit hit;
                 // A press outside both arrow areas stops scrolling, but a press that hits nothing

@@ -144,6 +144,8 @@ public class TitleUIScript : MonoBehaviour {
 	private Image			pre_WeaponIcon = null;
 	private int 			choosingWeaponNum;
 	private int 			needCoin;
+	private int 			defaultScreenHeight;
+	private int 			defaultScreenWidth;
 
 	// Illustrated Book
 	private int 			showingPageNumber;
@@ -197,6 +199,8 @@ public class TitleUIScript : MonoBehaviour {
 			im_LowBatteryButton.enabled = true;
 		}
 
+		defaultScreenHeight = Screen.height;
+		defaultScreenWidth = Screen.width;
 		// 0 keeps native resolution; otherwise height is capped at 1024, e.g. 1080x2160 scales by
 		// 1024/2160 to 512x1024, and a screen already under 1024 is left as is.
 		if(GameManager.instance.GraphicQuality == 0){
@@ -347,13 +351,15 @@ public class TitleUIScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Resets to page 0 for a replay; the last image and text are hidden because a finished run
-	/// leaves them enabled.
+	/// Resets to page 0 for a replay; the later images and the last text are hidden because a
+	/// finished run leaves them enabled.
 	/// </summary>
 	public void ShowTutorial()
 	{
 
-		array_TutorialImage [array_TutorialImage.Length - 1].enabled = false;
+		for (int i = 1; i < array_TutorialImage.Length; i++) {
+			array_TutorialImage [i].enabled = false;
+		}
 
 		array_TutorialImage [0].enabled = true;
 		array_TutorialText [array_TutorialText.Length - 1].enabled = false;
@@ -681,7 +687,7 @@ public class TitleUIScript : MonoBehaviour {
 		// The old state 1 means quality switches to 0, full native resolution.
 		if(state == 1){
 			tx_GraphicQualityText.text = "よい";
-			Screen.SetResolution(Screen.width, Screen.height, true, 15);
+			Screen.SetResolution(defaultScreenWidth, defaultScreenHeight, true, 15);
 		}else{
 			tx_GraphicQualityText.text = "ふつう";
 

@@ -64,6 +64,8 @@ public class TitleUnityAdsScript : MonoBehaviour {
 		// Declining resets the counter so the offer becomes rare again.
 		PlayerPrefs.SetInt (TITLE_ADS_COUNT_KEY, 0);
 		PlayerPrefs.Save ();
+
+		sc_CharacterSpotsScript.CanShowCharacterInfo (true);
 	}
 
 	public void StartGame()

@@ -630,7 +630,7 @@ public class TutorialManager : MonoBehaviour {
         go_ShowTalkBabbleButton.SetActive(false);
         go_FadePanel.SetActive(true);
         // iTween calls SetValueForIn and BackTitle by name once the 2-second fade to opaque ends.
-        iTween.ValueTo(this.gameObject, iTween.Hash("from", 0.0f, "to", 1.0f, "time", 2f, "easeType", "easeInQubic", "onupdate", "SetValueForIn", "oncomplete", "BackTitle"));
+        iTween.ValueTo(this.gameObject, iTween.Hash("from", 0.0f, "to", 1.0f, "time", 2f, "easeType", "easeInCubic", "onupdate", "SetValueForIn", "oncomplete", "BackTitle"));
     }
 
     private void SetValueForIn(float alpha)

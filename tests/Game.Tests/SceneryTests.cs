@@ -106,15 +106,16 @@ namespace Game.Tests
 		public void FooCamera_OrbitsItsTargetAndShowsItsWiggleSettings()
 		{
 			Start("FooCamera");
-			host.Wait(3);
 			var foo = Shell.Find<FooCamera>();
+			foo.targetTransform.position = new Vector3(4, 0.5f, -2);
+			host.Wait(3);
 			Assert.Equal(new[] { 0.5f, 10f, 1f, 1f, 1f }, new[] { foo.InputWiggleDuration, foo.InputWiggleCount, foo.InputWiggleRangeX, foo.InputWiggleRangeY, foo.InputWiggleRangeZ }.Select(s => s.value));
 			float t = Time.time;
-			Vector3 p = foo.transform.position;
+			Vector3 p = foo.transform.position - foo.targetTransform.position;
 			Assert.Equal(10f, new Vector3(p.x, 0, p.z).magnitude, 3);
 			Assert.Equal(3f * Mathf.Sin(0.5f * t), p.y, 3);
 			Assert.Equal(Mathf.Repeat(30f * t, 360f), Mathf.Repeat(Mathf.Atan2(p.x, p.z) * Mathf.Rad2Deg, 360f), 1);
-			Vector3 look = (foo.targetTransform.position - p).normalized;
+			Vector3 look = (-p).normalized;
 			Assert.True(Vector3.Distance(look, foo.transform.forward) < 1e-3f);
 		}
 	}

@@ -81,6 +81,12 @@ namespace Game.Tests
 			Assert.False(Shell.Find<SelectCharacterScript>().leftButton.GetComponent<Image>().enabled);
 			host.Click("SelectCharacterScript.Move", "1");
 			host.Click("SelectCharacterScript.Move", "1");
+			// Quick taps left while the camera still eases: the row stops at the first character.
+			host.Wait(1);
+			for (int i = 0; i < 3; i++) host.Click("SelectCharacterScript.Move", "-1");
+			Assert.False(Shell.Find<SelectCharacterScript>().leftButton.GetComponent<Image>().enabled);
+			host.Click("SelectCharacterScript.Move", "1");
+			host.Click("SelectCharacterScript.Move", "1");
 			host.Click("SelectCharacterScript.OnSelectButton");
 			host.Wait(0.6f);
 			Assert.Equal("Title", Application.loadedLevelName);
@@ -176,6 +182,9 @@ namespace Game.Tests
 			host.Wait(0.2f);
 			host.Click("TitleUIScript.MuteSetting");
 			Assert.False(UI.im_MuteButton.enabled || AudioManager.instance.source_BGM.mute);
+			// Back to good quality: the native resolution returns.
+			host.Click("TitleUIScript.GraphicQualitySetting");
+			Assert.Equal(1280, Screen.height);
 		}
 
 		[Fact]
@@ -198,6 +207,7 @@ namespace Game.Tests
 			Assert.False(UI.go_PresentWindow.activeSelf);
 
 			host.Click("TitleUIScript.ShowTutorial");
+			Assert.Equal(new[] { true, false, false }, UI.array_TutorialImage.Select(i => i.enabled));
 			for (int i = 0; i < 5; i++) host.Click("TitleUIScript.NextTutorial");
 			Assert.False(UI.go_Tutorial.activeSelf || UI.go_PresentWindow.activeSelf);
 
@@ -228,6 +238,15 @@ namespace Game.Tests
 			Assert.True(UI.go_Present_Coin.activeSelf && UI.tx_PresentCoin.text == "100 Coin!" && Pref("TitleAdsCount") == 0);
 			host.Tap(100, 100);
 			Assert.False(UI.go_PresentWindow.activeSelf);
+		}
+
+		[Fact]
+		public void AdOffer_Declined_TheCharacterInfoShowsAgain()
+		{
+			Saved("isClearTutorial=2 TotalScore=500 TitleAdsCount=5");
+			host.Click("TitleUnityAdsScript.OnCancelCoinButton");
+			host.Run("touch 0 0 0.5");
+			Assert.True(Shell.Find<CharacterSpotsScript>().im_FadePanel.gameObject.activeSelf);
 		}
 
 		[Theory]
