@@ -21,6 +21,7 @@ public class BonusCoinBagScript : MonoBehaviour {
 	float coinBagHP;
 	float totalDamage;
 	bool isHide;
+	bool isDestroyed;
 
 	// 最初に生成されたと同時に実行される(HPとポップの出現位置)
 	public void Init(Vector3 pos,float hp){
@@ -35,6 +36,7 @@ public class BonusCoinBagScript : MonoBehaviour {
 		coinBagHP = DEFAULT_HP;
 		totalDamage = 0;
 		isHide = false;
+		isDestroyed = false;
 
 		// 最初無効にしていた場合があるので
 		this.gameObject.SetActive (true);
@@ -116,6 +118,11 @@ public class BonusCoinBagScript : MonoBehaviour {
 
 	// 破壊された時コイン発生 + 5コイン
 	void Destroyed(){
+		// A broken bag pays once; later hits while it sinks pay nothing more.
+		if (isDestroyed) {
+			return;
+		}
+		isDestroyed = true;
 		// Remaining HP pays one coin per 2, rounded up, plus 5. A bomb at full 40 pays 25, HP -1
 		// pays 0+5 = 5, and HP -3 pays -1+5 = 4.
 		int coin = Mathf.CeilToInt (coinBagHP/2f);

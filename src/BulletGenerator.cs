@@ -557,11 +557,10 @@ public class BulletGenerator : MonoBehaviour {
 			}
 
 			// Fire Bullet
-			if (Input.GetMouseButton(0) && !EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId)) 
+			if (Input.GetMouseButton(0) && !EventSystem.current.IsPointerOverGameObject(Input.touchCount > 0 ? Input.GetTouch(0).fingerId : -1)) 
 			{
-				// touchPos comes from touch 0, not the mouse position, so the input must come from
-				// a touch device.
-				touchPos = Input.GetTouch(0).position;
+				// touchPos is the mouse position, which follows touch 0 on a touch device.
+				touchPos = Input.mousePosition;
 				fingerNum = 0;
 				touchPos.z = 8;				
 				
@@ -786,6 +785,7 @@ public class BulletGenerator : MonoBehaviour {
 			ChargingParticle(false);
 			chargingBullet = false;
 			gun_5Timer = 0;
+			fullChargeBonus = 1f;
 			isCharged = false;
 			
 			sc_AudioManager.SE_Charge(false, chargeTime);
@@ -798,6 +798,11 @@ public class BulletGenerator : MonoBehaviour {
 	{
 		if(gunIndex == 4 && chargingBullet)
 		{
+			ChargingParticle(false);
+			chargingBullet = false;
+			gun_5Timer = 0;
+			fullChargeBonus = 1f;
+			isCharged = false;
 			sc_AudioManager.SE_Charge(false, chargeTime);
 		}
 

@@ -67,12 +67,15 @@ public class BulletGenerator_Tutorial : MonoBehaviour
 			bulletInterval -= Time.deltaTime;
             if (bulletInterval < 0f && Input.GetMouseButton(0))
             {
-				// Uses the first touch unless it is over UI, in which case the second touch aims.
-				if (!EventSystem.current.IsPointerOverGameObject (Input.GetTouch(0).fingerId))
+				// Uses the first touch (or the mouse) unless it is over UI, in which case the second
+				// touch aims; a lone finger on UI aims and fires nothing.
+				if (!EventSystem.current.IsPointerOverGameObject (Input.touchCount > 0 ? Input.GetTouch(0).fingerId : -1))
                 {
-					touchPos = Input.GetTouch (0).position;
-				}else{
+					touchPos = Input.mousePosition;
+				}else if (Input.touchCount > 1){
 					touchPos = Input.GetTouch (1).position;
+				}else{
+					return;
 				}
 				
 				// Screen point is unprojected at depth 8 from the camera, then flattened to y 0.6

@@ -18,6 +18,7 @@ public class BulletScript : MonoBehaviour
 	private float bulletSpeed = 5f;
 	private float bullet2_SpeedFix = 8f;
 	private float bulletPower = 1f;
+	private float basePower = 1f;
 	private float fallSpeed = 100f;
 	private float trailTime = 0.3f;
 	private float bulletPowerDefaultCol = 4f;
@@ -90,6 +91,7 @@ public class BulletScript : MonoBehaviour
 		bulletSpeed = _speed;
 
 		bulletPower = _power;
+		basePower = _power;
 		firePos = new Vector2(nozzlePos.x,nozzlePos.z);
 		delete = false;
 		stopBullet = false;
@@ -184,13 +186,13 @@ public class BulletScript : MonoBehaviour
 			prtcl_PowerGunExplosion.Play();
 			GetComponent<MeshRenderer>().enabled = false;
 			firstPowerExplosion = false;
+			Delete();
 		}else if(bulletType == 6){
 			// Type 6 damage falls off with distance travelled: t is 1 at the nozzle and 0 at full
 			// range, so power runs from 1.25 times down to 0.25 times its base.
 			float t = (lifeTime - Vector2.Distance(firePos,new Vector2(transf_Bullet.position.x,transf_Bullet.position.z))) / lifeTime;
-			// This overwrites bulletPower, so each further hit before deletion multiplies the
-			// reduction again.
-			bulletPower = bulletPower * t + bulletPower * 0.25f;
+			// Worked out from the launch power, so a further hit before deletion is not reduced twice.
+			bulletPower = basePower * t + basePower * 0.25f;
 		}
 
 		string target_tag = col.gameObject.tag;

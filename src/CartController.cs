@@ -723,7 +723,7 @@ public class CartController : MonoBehaviour {
 		// 川に落ちたかどらかの条件分岐
 		if (!isFellinWater) {
 			// 何かしらの処理が走っているかもしれないので、ストップを最初にかける
-			StopAllCoroutines ();
+			StopCoroutine ("InvicibleTime");
 
 			// トロッコの透明化解除
 			mesh_Cart.material = mat_Default;

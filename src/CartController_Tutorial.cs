@@ -501,11 +501,12 @@ public class CartController_Tutorial : MonoBehaviour
 		rb_Cart.velocity = Vector3.zero;
 		rb_Cart.angularVelocity = Vector3.zero;
 
-		// Only non-water deaths stop the blinking coroutines and launch the character as a physics
-		// body; the launch pushes it back toward x = 0.
+		// Only non-water deaths stop the damage blinking and launch the character as a physics
+		// body; the launch pushes it back toward x = 0. The item's blinking ends itself once the
+		// cart stops, so its cleanup runs.
 		if ( ! isFellinWater)
 		{
-			StopAllCoroutines();
+			StopCoroutine("InvicibleTime");
 			
 			mesh_Cart.material = mat_Default;
 			mesh_Chara.material = mat_Default;
@@ -533,6 +534,7 @@ public class CartController_Tutorial : MonoBehaviour
 	public void Revive()
 	{
 		stopCart = false;
+		isFellinWater = false;
 		
 		col_Cart.enabled = true;
 		rb_Cart.useGravity = true;

@@ -32,7 +32,7 @@ public class ChestScript : MonoBehaviour {
 
 	/// <summary>
 	/// The name must match a child object's name, or every child model is hidden; only "Cheap",
-	/// "Normal" and "Gogeous" reset lifePoint, other names keep the previous value.
+	/// "Normal", "Gogeous" and "Mysterious" reset lifePoint, other names keep the previous value.
 	/// </summary>
 	public void Init(string name, Vector3 pos) {
 		foreach(Transform child in transform)
@@ -69,6 +69,9 @@ public class ChestScript : MonoBehaviour {
 			break;
 		case "Gogeous":
 			lifePoint = 16f;
+			break;
+		case "Mysterious":
+			lifePoint = 3f;
 			break;
 		}
 
@@ -156,6 +159,7 @@ public class ChestScript : MonoBehaviour {
 		prtcl_ChestDestroyed.transform.position = transf_Chest.position + new Vector3(0f, 0.7f, 0f);
 		prtcl_ChestDestroyed.Emit(50);
 		col_Chest.enabled = false;
+		StopCoroutine ("CheckPlayerPos");
 		
 		switch (chestName) {
 		case "Cheap":

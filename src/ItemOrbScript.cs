@@ -52,6 +52,7 @@ public class ItemOrbScript : MonoBehaviour {
         transf_Orb.position = new Vector3(pos.x, 0.7f, pos.z); 
 
         isBroken = false;
+        items[randomItemCounter].SetActive(false);
         randomItemCounter = 0;
         // A new list on each Init keeps an earlier weighting from being carried into a reused orb.
         itemNumList = new List<int>();
@@ -94,8 +95,8 @@ public class ItemOrbScript : MonoBehaviour {
 
     IEnumerator ChangeItems()
     {  
-        // randomItemCounter is reset in Init, but display objects left active by an earlier run
-        // are not turned off here.
+        // randomItemCounter is reset in Init, which first turns off the display object an earlier
+        // run left active.
         items[randomItemCounter].SetActive(true); //初期状態
         yield return new WaitForSeconds(itemChangeSpeed); 
 

@@ -31,6 +31,7 @@ public class ItemScript : MonoBehaviour {
 		// The collider stays off until EnableItem, so the player cannot grab an item that is still
 		// rising.
 		col_Item.enabled = false;
+		move = false;
 		transf_Item.position = pos;
 		itemName = name;
 

@@ -132,6 +132,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void CoinBag_BrokenOpen_PaysOnce_ThoughHitWhileItSinks()
+		{
+			Main();
+			host.Run("click BonusCoinBagScript.Init 0,0,3 1");
+			host.Run("click BonusCoinBagScript.Damaged 41");
+			Assert.Equal(5, Shell.Find<CoinCounterScript>().NowCoin);   // HP -1: 0 + 5 coins
+			host.Run("click BonusCoinBagScript.Damaged 2");
+			Assert.Equal(5, Shell.Find<CoinCounterScript>().NowCoin);
+		}
+
+		[Fact]
+		public void Chest_BrokenJustBeforeCharacter2ComesNear_PaysOnce()
+		{
+			// Character 2 breaks a chest it comes within 3 of; this one is shot open just before.
+			Main("UsingCharacterNumber=2");
+			host.Run("click ChestScript.Init Normal 0,0,1");
+			var chest = Live<ChestScript>().Single(c => At(c, 0, 1)).GetComponent<ChestScript>();
+			Until(() => Vector3.Distance(Cart.transform.position, chest.transform.position) < 3.5f);
+			chest.Damaged(8f);
+			int coins = Shell.Find<CoinCounterScript>().NowCoin;
+			host.Wait(1.1f);
+			Assert.True(Vector3.Distance(Cart.transform.position, chest.transform.position) < 3f);
+			Assert.Equal(coins, Shell.Find<CoinCounterScript>().NowCoin);
+			Assert.Equal(50, Particle("Prtcl_ChestDestroyed").emitted);
+		}
+
+		[Fact]
 		public void Items_PickedUpByTheCart_TakeEffect()
 		{
 			Main(AllSeen);
@@ -166,6 +193,10 @@ namespace Game.Tests
 			host.Wait(1f);
 			Assert.Equal(barrier - 1f, Bar("HPbar_Barrier").nowHP, 1);
 			Assert.True(Bar("HPbar_Invisible").nowHP < invisible);
+			// Running off the rails while untouchable ends the item with the run: its bar goes.
+			Until(() => Cart.CheckPlayerLife() == 0, 3f);
+			host.Wait(0.2f);
+			Assert.Null(Bar("HPbar_Invisible"));
 		}
 
 		[Fact]

@@ -57,7 +57,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Tap_InShootMode_FiresTowardThePoint_BulletFallsAndReturnsToThePool_ButtonTapFiresNothing()
+		public void Tap_InShootMode_FiresTowardThePoint_BulletFallsAndReturnsToThePool_ButtonTapFiresNothing_MouseClickFires()
 		{
 			Main();
 			host.Run("click CartController.TutorialMovement true");
@@ -80,6 +80,9 @@ namespace Game.Tests
 			Assert.True(b.gameObject.activeSelf);
 			host.Wait(1.1f);
 			Assert.False(b.gameObject.activeSelf);
+			// A mouse click on a device without touch fires as a tap does.
+			host.Tap(600, 900, mouse: true);
+			Assert.Single(Flying());
 		}
 
 		[Theory]
@@ -187,6 +190,23 @@ namespace Game.Tests
 			Assert.Equal(8, power.Count(s => s.b.name.StartsWith("pf_Bullet_Power")));
 			Assert.True(Cart.list_Gun[0].activeSelf && !Cart.list_Gun[5].activeSelf);
 			Assert.True(Counter.list_Gun[0].activeSelf && !Counter.list_Gun[5].activeSelf && Counter.number_Infinity.activeSelf);
+		}
+
+		[Fact]
+		public void PowerShot_OnAnUntaggedObject_BlowsUpThereOnce()
+		{
+			Main();
+			Ready();
+			host.Run("click ItemOrbScript.Init 0,0,-1 Grass");
+			host.Run("click CartController.ChangeGun Power");
+			host.Run("click BulletGenerator.ChangeBullet Power");
+			var orb = Shell.Find<ItemOrbScript>();
+			var shot = Assert.Single(Fire(Driver.Aim(orb.transform.position), 0)).b;
+			host.Wait(0.5f);
+			Assert.False(orb.gameObject.activeSelf);
+			Assert.False(shot.gameObject.activeSelf);
+			host.Wait(1f);
+			Assert.Single(AudioManager.instance.source_SE.oneShots, s => s == "Destroyed");
 		}
 
 		[Fact]

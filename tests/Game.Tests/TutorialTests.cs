@@ -137,6 +137,19 @@ namespace Game.Tests
 			host.Wait(5.6f);   // 34 blinks of 0.15 s, each a whole number of frames
 			Assert.Equal(LayerMask.NameToLayer("Player"), Cart.gameObject.layer);
 			Assert.Contains("DisableItem", AudioManager.instance.source_SE.oneShots);
+
+			// Running off the rails while untouchable ends the item with the death, so a revived cart can be hurt.
+			Begin(5);
+			Next(2);
+			Lay("0,35 0,36");
+			WaitFor(() => GameObject.Find("HPbar_Invisible"), 4);
+			float picked = Time.time;
+			WaitFor(() => Cart.CheckPlayerLife() == 0, 4);
+			Assert.InRange(Time.time - picked, 0f, 4f);   // within the item's 5.1 s
+			host.Wait(0.2f);
+			Assert.Null(GameObject.Find("HPbar_Invisible"));
+			Cart.Revive();
+			Assert.False(MainSession.Field<bool>(Cart, "onInvisible"));
 		}
 
 		[Fact]
@@ -210,7 +223,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RailAndShootModeExcludeEachOther()
+		public void RailAndShootModeExcludeEachOther_AFingerOnAButtonFiresNothing()
 		{
 			Begin(1);
 			Next(3);
@@ -219,6 +232,13 @@ namespace Game.Tests
 			Assert.False(Shell.Find<BulletGenerator_Tutorial>().SHOOT_MODE);
 			host.Run("click TutorialUIScript.RailModeSwitch false");
 			host.Run("click TutorialUIScript.ShootModeSwitch true");
+			// A lone finger on a button fires nothing; a mouse click on a device without touch fires.
+			host.Wait(0.5f);
+			var pool = Shell.Find<BulletGenerator_Tutorial>().list_TutorialBulletScript;
+			host.Tap(360, 900, ui: true);
+			Assert.DoesNotContain(pool, b => b.gameObject.activeSelf);
+			host.Tap(360, 900, mouse: true);
+			Assert.Single(pool, b => b.gameObject.activeSelf);
 			host.Run("click TutorialUIScript.RailModeSwitch true");
 			Assert.False(Shell.Find<RailGenerator_Tutorial>().RAIL_MODE);
 			host.Run("touch 0 5");
