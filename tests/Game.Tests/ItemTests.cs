@@ -193,8 +193,16 @@ namespace Game.Tests
 			host.Wait(1f);
 			Assert.Equal(barrier - 1f, Bar("HPbar_Barrier").nowHP, 1);
 			Assert.True(Bar("HPbar_Invisible").nowHP < invisible);
-			// Running off the rails while untouchable ends the item with the run: its bar goes.
-			Until(() => Cart.CheckPlayerLife() == 0, 3f);
+		}
+
+		[Fact]
+		public void Invisible_DerailingWhileUntouchable_EndsTheItemWithTheRun()
+		{
+			Main(AllSeen);
+			host.Run("click ItemGenerator.SpawnImmediately Invisible 0,0,-0.5");
+			Until(() => Bar("HPbar_Invisible") != null);
+			Until(() => Cart.CheckPlayerLife() == 0);
+			Assert.Contains("脱線", DeathReason);
 			host.Wait(0.2f);
 			Assert.Null(Bar("HPbar_Invisible"));
 		}
