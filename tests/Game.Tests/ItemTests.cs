@@ -145,7 +145,7 @@ namespace Game.Tests
 		[Fact]
 		public void Chest_BrokenJustBeforeCharacter2ComesNear_PaysOnce()
 		{
-			// Character 2 breaks a chest it comes within 3 of; this one is shot open just before.
+			// Character 2 breaks a chest it comes within 3 of; this one takes its 8 damage from shots just before.
 			Main("UsingCharacterNumber=2");
 			host.Run("click ChestScript.Init Normal 0,0,1");
 			var chest = Live<ChestScript>().Single(c => At(c, 0, 1)).GetComponent<ChestScript>();
