@@ -69,7 +69,7 @@ public class BossBulletScript : MonoBehaviour {
 
 		while (true) {
 			if (transf_Target.position.z - 3.0f > transf_Bullet.position.z) {
-				gameObject.SetActive(false);
+				Delete();
 			}
 			yield return new WaitForSeconds(1.0f);
 		}

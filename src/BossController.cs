@@ -110,8 +110,7 @@ public class BossController : MonoBehaviour {
 		
 		int bombLevel = WeaponLevelManager.instance.LoadWeaponLevel(10);
 		
-		// Character 3 gets one extra bomb level, so level 5 plus this bonus reaches 6 and falls to
-		// the default 20 damage.
+		// Character 3 gets one extra bomb level; level 5 plus this bonus (6) keeps the highest damage.
 		if (CharacterManager.instance.UsingCharacterNum == 3) {
 			bombLevel += 1;
 		}
@@ -135,6 +134,7 @@ public class BossController : MonoBehaviour {
 			break;
 			
 		case 5:
+		case 6:
 			bombDamage = 80;
 			break;
 		default:
@@ -320,6 +320,10 @@ public class BossController : MonoBehaviour {
 	}
 
 	void SummonPriest () {
+
+		if (isDead) {
+			return;
+		}
 
 		EnemyGenerator.instance.Spawn ("Priest", prtcl_Summmon.transform.position);
 	}

@@ -24,6 +24,7 @@ public class CannonBulletScript : MonoBehaviour
 
 		lifeTime = 5f;
 		move = true;
+		GetComponent<Rigidbody>().velocity = Vector3.zero;
 		gameObject.layer = defaulLayer;
 		gameObject.SetActive(true);
 	}
@@ -39,9 +40,9 @@ public class CannonBulletScript : MonoBehaviour
 		if(move){
 			transf_CannonBullet.Translate(Vector3.forward * speed * Time.deltaTime);
 		}else{
-			// After hitting a prop or chest the shot stops flying straight and is pushed down each
-			// frame; the used layer keeps it from counting as an enemy bullet.
-			GetComponent<Rigidbody>().AddForce(Vector3.up * -9.8f);
+			// After hitting a prop or chest the shot stops flying straight and is pulled down at 9.8
+			// per second squared; the used layer keeps it from counting as an enemy bullet.
+			GetComponent<Rigidbody>().AddForce(Vector3.up * -9.8f * Time.deltaTime, ForceMode.VelocityChange);
 		}
 	}
 

@@ -20,7 +20,7 @@ public class EnemyBulletScript : MonoBehaviour
     private bool move;
 
     /// <summary>
-    /// Resets every per-shot field, so a pooled bullet can be reused. The collider is not enabled
+    /// Resets every per-shot field, so a pooled bullet can be reused. The collider is switched off
     /// here; Fire turns it on when charging ends.
     /// </summary>
     public GameObject Init(Transform _ChargePos)
@@ -38,6 +38,8 @@ public class EnemyBulletScript : MonoBehaviour
         move = true;
 
         gameObject.layer = defaulLayer;
+        transf_EnemyBullet.GetComponent<Collider>().enabled = false;
+        GetComponent<Rigidbody>().velocity = Vector3.zero;
         gameObject.SetActive(true);
 
         // iTween calls ChargeBullet each frame with the scale from 0.01 to 0.3, then Fire after 2
@@ -82,7 +84,7 @@ public class EnemyBulletScript : MonoBehaviour
             {
                 // Once stopped by an obstacle, only this pull of 9.8 per second squared acts,
                 // through the Rigidbody.
-                GetComponent<Rigidbody>().AddForce(Vector3.up * -9.8f);
+                GetComponent<Rigidbody>().AddForce(Vector3.up * -9.8f * Time.deltaTime, ForceMode.VelocityChange);
             }
             // Life counts down whether flying or dropping. From 3 seconds, a bullet hidden only by
             // its timer is gone about 3 seconds after Fire.

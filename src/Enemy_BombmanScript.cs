@@ -63,6 +63,8 @@ public class Enemy_BombmanScript : MonoBehaviour
 		// The height 0.046 keeps the model on the floor. Update and FixPosition restore the same
 		// value.
 		transf_Enemy_Bombman.position = new Vector3(pos.x, 0.046f, pos.z);
+		currentXpos = Mathf.RoundToInt(pos.x);
+		currentZpos = Mathf.RoundToInt(pos.z);
 		transf_Enemy_Bombman.localScale = Vector3.one;
 		// Rebind resets the Animator, so a recycled object does not resume a half-played explode
 		// or move state.
@@ -99,6 +101,7 @@ public class Enemy_BombmanScript : MonoBehaviour
 			if(transf_Target.position.z - transf_Enemy_Bombman.position.z > 3)
 			{
 				Death();
+				yield break;
 			}//if
 			
 			//距離が3N以下だったら爆発する
@@ -284,7 +287,7 @@ public class Enemy_BombmanScript : MonoBehaviour
 		// The cell being left is freed with 1, and the destination is marked 3 so other walkers
 		// see it as taken. Only the map changes here. The model is moved by the Move_t animation.
 		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-		sc_MapGenerator.SetMapListNum(currentZpos - 1, currentXpos, 3);
+		sc_MapGenerator.SetMapListNum(--currentZpos, currentXpos, 3);
 	}//MoveDown
 
 	/*
@@ -295,7 +298,7 @@ public class Enemy_BombmanScript : MonoBehaviour
 		transf_Enemy_Bombman.eulerAngles = Vector3.zero;
 		anim_Enemy_Bombman.SetTrigger("Move_t");
 		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-		sc_MapGenerator.SetMapListNum(currentZpos + 1, currentXpos, 3);
+		sc_MapGenerator.SetMapListNum(++currentZpos, currentXpos, 3);
 	}//MoveUp
 
 	/*
@@ -306,7 +309,7 @@ public class Enemy_BombmanScript : MonoBehaviour
 		transf_Enemy_Bombman.eulerAngles = new Vector3(0f, 90f, 0f);
 		anim_Enemy_Bombman.SetTrigger("Move_t");
 		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos + 1, 3);
+		sc_MapGenerator.SetMapListNum(currentZpos, ++currentXpos, 3);
 	}//MoveRight
 
 	/*
@@ -317,7 +320,7 @@ public class Enemy_BombmanScript : MonoBehaviour
 		transf_Enemy_Bombman.eulerAngles = new Vector3(0f, 270f, 0f);
 		anim_Enemy_Bombman.SetTrigger("Move_t");
 		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos - 1, 3);
+		sc_MapGenerator.SetMapListNum(currentZpos, --currentXpos, 3);
 	}//MoveLeft
 	
 	/*
@@ -372,9 +375,8 @@ public class Enemy_BombmanScript : MonoBehaviour
 		}//ゲージがあるときだけ削除
 		// Restores the default material in case death comes in the middle of the explosion blink.
 		mesh_Bombman.material = mat_BombmanDefault;
-		// The cell is read from the rounded live position. This frees the cell the enemy is
-		// standing on.
-		sc_MapGenerator.SetMapListNum(Mathf.RoundToInt(transf_Enemy_Bombman.position.z), Mathf.RoundToInt(transf_Enemy_Bombman.position.x), 1);
+		// This frees the cell the enemy is standing on or last marked 3, even mid-step.
+		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
 		gameObject.SetActive(false);
 	}//Death
 
@@ -435,6 +437,7 @@ public class Enemy_BombmanScript : MonoBehaviour
 		{
 			sc_HPbarScript.Delete();
 		}
+		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
 		//削除
 		gameObject.SetActive(false);
 	}//Explosion

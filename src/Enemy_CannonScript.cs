@@ -66,9 +66,8 @@ public class Enemy_CannonScript : MonoBehaviour
 		if(Vector3.Distance(transf_Target.position, transf_Enemy_Cannon.position) < FIRE_RANGE)
 		{
 			lookTarget = transf_Target.position - transf_Enemy_Cannon.position;
-			// Sets the y of the look vector to the height constant, so the turret turns mostly
-			// around the vertical axis.
-			lookTarget.y = defaultHeight;
+			// Zeroes the y of the look vector, so the turret turns only around the vertical axis.
+			lookTarget.y = 0f;
 			targetRotation = Quaternion.LookRotation(lookTarget, Vector3.up);  
 			// A factor of 10 * deltaTime eases the turret toward the player instead of snapping.
 			// At 60 fps it closes about 17% of the angle each frame.

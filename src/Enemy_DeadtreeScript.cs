@@ -330,9 +330,8 @@ public class Enemy_DeadtreeScript : MonoBehaviour
 		{
 			sc_HPbarScript.Delete();
 		}
-		// The freed cell is rounded from the current position, which may still be mid-glide. It
-		// can differ from the cell marked 3 in the last move.
-		sc_MapGenerator.SetMapListNum(Mathf.RoundToInt(transf_Deadtree.position.z), Mathf.RoundToInt(transf_Deadtree.position.x), 1);
+		// Frees the cell marked 3 in the last move (the spawn cell before any), even mid-glide.
+		sc_MapGenerator.SetMapListNum(Mathf.RoundToInt(targetPos.z), Mathf.RoundToInt(targetPos.x), 1);
 		gameObject.SetActive(false);
 	}//Death
 

@@ -42,6 +42,7 @@ public class Enemy_RabbitScript : MonoBehaviour {
 		sc_MapGenerator = GameObject.FindWithTag("MapGenerator").GetComponent<MapGenerator>();
 
 		transf_Enemy2.position = new Vector3(pos.x, 0.046f, pos.z);
+		targetPos = transf_Enemy2.position;
 		// Rebind resets the Animator so triggers and state from a previous life do not carry over.
 		anim_Enemy2.Rebind();
 		lifePoint = life;
@@ -79,6 +80,7 @@ public class Enemy_RabbitScript : MonoBehaviour {
 				// Uses a gap of 5 units in z. Death deactivates the object, and Unity stops
 				// coroutines on an inactive GameObject.
 				Death();
+				yield break;
 			}
 
 			// How far they are from each other
@@ -328,9 +330,8 @@ public class Enemy_RabbitScript : MonoBehaviour {
 			sc_HPbarScript.Delete();
 		}
 
-		// Frees the cell at the rounded current position, which may differ from a cell reserved by
-		// an unfinished hop.
-		sc_MapGenerator.SetMapListNum(Mathf.RoundToInt(transf_Enemy2.position.z), Mathf.RoundToInt(transf_Enemy2.position.x), 1);
+		// Frees the cell reserved by the last hop (the spawn cell before any), even mid-hop.
+		sc_MapGenerator.SetMapListNum(Mathf.RoundToInt(targetPos.z), Mathf.RoundToInt(targetPos.x), 1);
 		transf_Enemy2.gameObject.SetActive(false);
 	}
 

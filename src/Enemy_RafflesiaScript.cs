@@ -38,6 +38,8 @@ public class Enemy_RafflesiaScript : MonoBehaviour {
 		// Always starts facing +x (90 degrees).
 		transf_Rafflesia.eulerAngles = new Vector3(0, 90, 0);
 		transf_Rafflesia.position = new Vector3(pos.x, 0.046f, pos.z);
+		currentXpos = Mathf.RoundToInt(pos.x);
+		currentZpos = Mathf.RoundToInt(pos.z);
 		lifePoint = life;
 		firstDamaged = true;
 		isDead = false;
@@ -60,6 +62,7 @@ public class Enemy_RafflesiaScript : MonoBehaviour {
 			if(transf_Target.position.z - transf_Rafflesia.position.z > 3)
 			{
 				Death();
+				yield break;
 			}
 
 			// Three bands by straight-line distance: under 4 it steps or attacks if boxed in; from
@@ -239,7 +242,7 @@ public class Enemy_RafflesiaScript : MonoBehaviour {
 		// Frees the current cell (1) and reserves the neighbour (3) at once, the same scheme as
 		// the rabbit.
 		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-		sc_MapGenerator.SetMapListNum(currentZpos - 1, currentXpos, 3);
+		sc_MapGenerator.SetMapListNum(--currentZpos, currentXpos, 3);
 	}
 	void MoveUp()
 	{
@@ -247,7 +250,7 @@ public class Enemy_RafflesiaScript : MonoBehaviour {
 		anim_Rafflesia.SetTrigger("Move_t");
 		moveInterval = 1;
 		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-		sc_MapGenerator.SetMapListNum(currentZpos + 1, currentXpos, 3);
+		sc_MapGenerator.SetMapListNum(++currentZpos, currentXpos, 3);
 	}
 	void MoveRight()
 	{
@@ -255,7 +258,7 @@ public class Enemy_RafflesiaScript : MonoBehaviour {
 		anim_Rafflesia.SetTrigger("Move_t");
 		moveInterval = 1;
 		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos + 1, 3);
+		sc_MapGenerator.SetMapListNum(currentZpos, ++currentXpos, 3);
 	}
 	void MoveLeft()
 	{
@@ -263,7 +266,7 @@ public class Enemy_RafflesiaScript : MonoBehaviour {
 		anim_Rafflesia.SetTrigger("Move_t");
 		moveInterval = 1;
 		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos - 1, 3);
+		sc_MapGenerator.SetMapListNum(currentZpos, --currentXpos, 3);
 	}
 
 	// Attack( Spit poison )
@@ -330,8 +333,8 @@ public class Enemy_RafflesiaScript : MonoBehaviour {
 			sc_HPbarScript.Delete();
 		}
 		
-		// Returns the rounded current cell to 1.
-		sc_MapGenerator.SetMapListNum(Mathf.RoundToInt(transf_Rafflesia.position.z), Mathf.RoundToInt(transf_Rafflesia.position.x), 1);
+		// Returns the cell it stands on or last reserved to 1.
+		sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
 		gameObject.SetActive(false);
 	}
 

@@ -53,10 +53,10 @@ public class Enemy_RollingStoneScript : MonoBehaviour {
     }
 	
     private void Move() {
-        // A stone more than 5 units behind the player in z is retired; Move still plans one more
-        // roll after this on the now inactive object.
+        // A stone more than 5 units behind the player in z is retired, and plans no more rolls.
         if(transf_Target.position.z - transf_RollingStone.position.z > 5.0f) {
             Death();
+            return;
         }
 
         // num counts cells scanned; the scan stops on the first cell that is not 1, so the roll
@@ -65,7 +65,7 @@ public class Enemy_RollingStoneScript : MonoBehaviour {
         currentXpos = Mathf.RoundToInt(transf_RollingStone.position.x);
         currentZpos = Mathf.RoundToInt(transf_RollingStone.position.z);
         // 行き止まり時その1
-        if(anotherAction) {
+        if(anotherAction && (sc_MapGenerator.GetMapListNum(currentZpos, currentXpos - 1) == 1 || sc_MapGenerator.GetMapListNum(currentZpos, currentXpos + 1) == 1 || sc_MapGenerator.GetMapListNum(currentZpos + 1, currentXpos) == 1)) {
             if(Random.Range(0, 2) == 0) {
                 if(sc_MapGenerator.GetMapListNum(currentZpos, currentXpos - 1) == 1) {
                     do {
@@ -272,6 +272,10 @@ public class Enemy_RollingStoneScript : MonoBehaviour {
         isDead = true;
         if(!firstDamaged) {
             sc_HPbarScript.Delete();
+        }
+        // Its roll ends with it, so a reused stone does not go on with it.
+        if(GetComponent<iTween>() != null) {
+            Destroy(GetComponent<iTween>());
         }
         transf_RollingStone.gameObject.SetActive(false);
     }

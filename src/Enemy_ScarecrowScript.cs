@@ -34,6 +34,8 @@ public class Enemy_ScarecrowScript : MonoBehaviour {
         prtcl_Death_Main = GameObject.Find("Prtcl_Death_Main").GetComponent<ParticleSystem>();
         sc_MapGenerator = GameObject.Find("MapGenerator").GetComponent<MapGenerator>();
         transf_Enemy_Scarecrow.position = new Vector3(pos.x, 0.046f, pos.z);
+        currentXpos = Mathf.RoundToInt(pos.x);
+        currentZpos = Mathf.RoundToInt(pos.z);
         anim_Enemy_Scarecrow.Rebind();
         lifePoint = life;
         // Zero lets the first check act at once, since Update lowers it below zero on the next
@@ -57,6 +59,7 @@ public class Enemy_ScarecrowScript : MonoBehaviour {
             // stops this coroutine.
             if(transf_Target.position.z - transf_Enemy_Scarecrow.position.z > 5.0f) {
                 Death();
+                yield break;
             }
             // After an attack attackInterval is 3, so for the next checks, 1.2 seconds apart, no
             // move or attack happens until it falls below zero.
@@ -227,7 +230,7 @@ public class Enemy_ScarecrowScript : MonoBehaviour {
         // The old cell is set back to 1 before the new one is marked 3, so other enemies reading 1
         // as path see the cell taken.
         sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-        sc_MapGenerator.SetMapListNum(currentZpos - 1, currentXpos, 3);
+        sc_MapGenerator.SetMapListNum(--currentZpos, currentXpos, 3);
     }
 	
     private void MoveUp() {
@@ -235,7 +238,7 @@ public class Enemy_ScarecrowScript : MonoBehaviour {
         anim_Enemy_Scarecrow.SetTrigger("Move_t");
 
         sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-        sc_MapGenerator.SetMapListNum(currentZpos + 1, currentXpos, 3);
+        sc_MapGenerator.SetMapListNum(++currentZpos, currentXpos, 3);
     }
 	
     private void MoveRight() {
@@ -243,7 +246,7 @@ public class Enemy_ScarecrowScript : MonoBehaviour {
         anim_Enemy_Scarecrow.SetTrigger("Move_t");
 
         sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-        sc_MapGenerator.SetMapListNum(currentZpos, currentXpos + 1, 3);
+        sc_MapGenerator.SetMapListNum(currentZpos, ++currentXpos, 3);
     }
 	
     private void MoveLeft() {
@@ -251,7 +254,7 @@ public class Enemy_ScarecrowScript : MonoBehaviour {
         anim_Enemy_Scarecrow.SetTrigger("Move_t");
 
         sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-        sc_MapGenerator.SetMapListNum(currentZpos, currentXpos - 1, 3);
+        sc_MapGenerator.SetMapListNum(currentZpos, --currentXpos, 3);
     }
 	
     public void Damaged(float damage) {
@@ -288,7 +291,7 @@ public class Enemy_ScarecrowScript : MonoBehaviour {
         if(!firstDamaged) {
             sc_HPbarScript.Delete();
         }
-        sc_MapGenerator.SetMapListNum(Mathf.RoundToInt(transf_Enemy_Scarecrow.position.z), Mathf.RoundToInt(transf_Enemy_Scarecrow.position.x), 1);
+        sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
         gameObject.SetActive(false);
     }
 

@@ -49,6 +49,8 @@ public class Enemy_ShellfishScript : MonoBehaviour
 
         // Height is forced to 0.186 regardless of pos.y, matching the initial yPos.
         transf_Shellfish.position = new Vector3(pos.x, 0.186f, pos.z);
+        currentXpos = Mathf.RoundToInt(pos.x);
+        currentZpos = Mathf.RoundToInt(pos.z);
 
         lifePoint = life;
         originalLifePoint = life;
@@ -89,8 +91,7 @@ public class Enemy_ShellfishScript : MonoBehaviour
 
     IEnumerator Move()
     {
-        // One decision every 2 seconds; the loop keeps running after Death, so a dead shellfish
-        // still checks distance and can call Death again.
+        // One decision every 2 seconds; the loop ends with Death.
         for (;;)
 
         {
@@ -99,6 +100,7 @@ public class Enemy_ShellfishScript : MonoBehaviour
             if (transf_Target.position.z - transf_Shellfish.position.z > 5.0f)
             {
                 Death();
+                yield break;
             }
 
             // Once defence is set it is never cleared in this class, so the shellfish stops moving
@@ -284,15 +286,15 @@ public class Enemy_ShellfishScript : MonoBehaviour
 
     /// <summary>
     /// Each Move sets rotation and triggers the animation, then frees the old cell (1) and claims
-    /// the new one (3) so other shellfish treat it as blocked. The actual displacement is left to
-    /// the animation.
+    /// the new one (3), now the current cell, so other shellfish treat it as blocked. The actual
+    /// displacement is left to the animation.
     /// </summary>
     void MoveDown()
     {
         transf_Shellfish.eulerAngles = new Vector3(0.0f, 180.0f, 0.0f);
         anim_Enemy_Shellfish.SetTrigger("Move_t");
         sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-        sc_MapGenerator.SetMapListNum(currentZpos - 1, currentXpos, 3);
+        sc_MapGenerator.SetMapListNum(--currentZpos, currentXpos, 3);
     }
 
     void MoveUp()
@@ -300,7 +302,7 @@ public class Enemy_ShellfishScript : MonoBehaviour
         transf_Shellfish.eulerAngles = Vector3.zero;
         anim_Enemy_Shellfish.SetTrigger("Move_t");
         sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-        sc_MapGenerator.SetMapListNum(currentZpos + 1, currentXpos, 3);
+        sc_MapGenerator.SetMapListNum(++currentZpos, currentXpos, 3);
     }
 
     void MoveRight()
@@ -308,7 +310,7 @@ public class Enemy_ShellfishScript : MonoBehaviour
         transf_Shellfish.eulerAngles = new Vector3(0.0f, 90.0f, 0.0f);
         anim_Enemy_Shellfish.SetTrigger("Move_t");
         sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-        sc_MapGenerator.SetMapListNum(currentZpos, currentXpos + 1, 3);
+        sc_MapGenerator.SetMapListNum(currentZpos, ++currentXpos, 3);
     }
 
     void MoveLeft()
@@ -316,7 +318,7 @@ public class Enemy_ShellfishScript : MonoBehaviour
         transf_Shellfish.eulerAngles = new Vector3(0.0f, 270.0f, 0.0f);
         anim_Enemy_Shellfish.SetTrigger("Move_t");
         sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
-        sc_MapGenerator.SetMapListNum(currentZpos, currentXpos - 1, 3);
+        sc_MapGenerator.SetMapListNum(currentZpos, --currentXpos, 3);
     }
 
     /// <summary>
@@ -363,14 +365,15 @@ public class Enemy_ShellfishScript : MonoBehaviour
     void Death()
     {
         isDead = true;
+        StopCoroutine("Move");
 
         // firstDamaged false means a bar exists and must be removed with this enemy.
         if (!firstDamaged)
         {
             sc_HPbarScript.Delete();
         }
-        // Releases the cell the shellfish occupies so others can move into it.
-        sc_MapGenerator.SetMapListNum(Mathf.RoundToInt(transf_Shellfish.position.z), Mathf.RoundToInt(transf_Shellfish.position.x), 1);
+        // Releases the cell the shellfish occupies or last claimed, so others can move into it.
+        sc_MapGenerator.SetMapListNum(currentZpos, currentXpos, 1);
 
         anim_Enemy_Shellfish.SetTrigger("Appear_t");
         GetComponent<MeshRenderer>().enabled = false;

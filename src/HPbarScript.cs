@@ -69,7 +69,7 @@ public class HPbarScript : MonoBehaviour {
 		}
 
 		// 対象が消えた（プールに戻った）らバーも消す
-		// A pooled owner may be switched off without deleting its bar (BossBulletScript's CheckPos),
+		// A pooled owner may be switched off without deleting its bar (EnemyGenerator's DestroyAllEnemies),
 		// and its next Init starts a new bar, so the old one would stay behind.
 		if (!transf_Target || !transf_Target.gameObject.activeInHierarchy) {
 			Delete ();

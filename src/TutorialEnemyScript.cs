@@ -44,6 +44,7 @@ public class TutorialEnemyScript : MonoBehaviour {
 		sc_MapGenerator = GameObject.FindWithTag ("MapGenerator").GetComponent<MapGenerator> ();
 		firstDamaged = true;
 		isDead = false;
+		targetPos = transf_Enemy2.position;
 		transf_Enemy2.gameObject.SetActive (true);
 		StartCoroutine ("Move");
 	}
@@ -61,10 +62,11 @@ public class TutorialEnemyScript : MonoBehaviour {
 		while (true)
 		{
 			// Despawns once the player is more than 5 units further along +z, whether or not it
-			// was killed; the loop keeps running after Death.
+			// was killed; the loop ends with Death.
 			if (transf_Target.position.z - transf_Enemy2.position.z > 5)
 			{
 				Death ();
+				yield break;
 			}
 
 			int Zdis = Mathf.Abs (Mathf.RoundToInt (transf_Target.position.z - transf_Enemy2.position.z));
@@ -333,8 +335,7 @@ public class TutorialEnemyScript : MonoBehaviour {
 			prtcl_Death.Emit(40);
 			prtcl_Death_Main.Emit(30);
 
-			// Death frees the grid cell at the rounded current position; a target cell already
-			// marked 3 by a move in progress stays marked.
+			// Death frees the grid cell marked 3 by the last move, even while it is in progress.
 			Death();
 		}
 		else
@@ -359,7 +360,7 @@ public class TutorialEnemyScript : MonoBehaviour {
 		{
 			sc_HPbarScript.Delete();
 		}
-		sc_MapGenerator.SetMapListNum (Mathf.RoundToInt (transf_Enemy2.position.z), Mathf.RoundToInt (transf_Enemy2.position.x), 1);
+		sc_MapGenerator.SetMapListNum (Mathf.RoundToInt (targetPos.z), Mathf.RoundToInt (targetPos.x), 1);
 		transf_Enemy2.gameObject.SetActive (false);
 	}
 

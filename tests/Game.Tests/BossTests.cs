@@ -95,6 +95,26 @@ namespace Game.Tests
 			Assert.Equal(life - 1, Life);
 		}
 
+		/// With the bomb at its last level, character 3's extra level keeps the last level's 80.
+		[Fact]
+		public void Battle_BombAtItsLastLevel_WithCharacter3_DealsTheMostDamage()
+		{
+			// The weapon levels are read on the title, so the run starts there.
+			Directory.CreateDirectory(dataDir);
+			File.WriteAllLines(Path.Combine(dataDir, "playerprefs.txt"), new[] { "Character_3=1", "UsingCharacterNumber=3", "Item_Bomb_Level=5" });
+			Start("Title");
+			host.Run("click TitleUIScript.OnStartButton");
+			host.Wait(2);
+			host.Run("click CartController.TutorialMovement true");
+			host.Run("click BossController.Init");
+			boss = Shell.Find<BossController>();
+			host.Wait(11.1f);
+			Act("attack");
+			Shell.Find<BombScript>().SetPlayerBomb();
+			host.Wait(1.1f);
+			Assert.Equal(920f, BossBar);
+		}
+
 		[Fact]
 		public void Win_BossDiesMovesOffAndTheClearWindowShows()
 		{

@@ -19,6 +19,26 @@ namespace Game.Tests
 			host.Run("click CartController.TutorialMovement true");
 			return host;
 		}
+		/// Main with the cart ridden on past z 9 and held there, the stage's enemies gone.
+		Shell RiddenOn()
+		{
+			Main();
+			new Driver(host).Ride(30, () => Cart.transform.position.z > 9f);
+			host.Run("click CartController.TutorialMovement true");
+			host.Click("EnemyGenerator.DestroyAllEnemies");
+			return host;
+		}
+		/// Lays out a lane of open cells (1) on the map, with the cells around it closed (0).
+		static void Lane(params (int x, int z)[] open)
+		{
+			var map = Shell.Find<MapGenerator>();
+			foreach (var (x, z) in open)
+				for (int dx = -1; dx <= 1; dx++)
+					for (int dz = -1; dz <= 1; dz++)
+						if (!open.Contains((x + dx, z + dz))) map.SetMapListNum(z + dz, x + dx, 0);
+			foreach (var (x, z) in open) map.SetMapListNum(z, x, 1);
+		}
+		static int[] Cells(params (int x, int z)[] cells) => cells.Select(c => Shell.Find<MapGenerator>().GetMapListNum(c.z, c.x)).ToArray();
 		void Spawn(string kind, string at) => host.Run($"click EnemyGenerator.Spawn {kind} {at}");
 		static bool Shown(Type t) => Engine.All().Any(g => g.activeInHierarchy && g.GetComponent(t) != null);
 		static ParticleSystem Particle(string name) => GameObject.Find(name).GetComponent<ParticleSystem>();
@@ -91,6 +111,26 @@ namespace Game.Tests
 			Assert.Equal(life, Cart.CheckPlayerLife());
 		}
 
+		/// A cannon shot that hit a stone drops away; shot again from the pool, it flies level.
+		[Fact]
+		public void CannonShot_FallenAfterAProp_FliesLevelWhenShotAgain()
+		{
+			Halted();
+			host.Run("click PropGenerator.Spawn Stone -2,0.05,3 2");
+			var from = new Vector3(-2f, 0.4f, 5f);
+			var shots = Shell.Find<EnemyBulletGenerator>();
+			shots.SpawnCannonBullet(from, Quaternion.Euler(0f, 180f, 0f));
+			var shot = Assert.Single(Live<CannonBulletScript>());
+			host.Wait(1f);
+			Assert.True(shot.transform.position.y < 0f);
+			host.Wait(4.1f);
+			Assert.Empty(Live<CannonBulletScript>());
+			shots.SpawnCannonBullet(from, Quaternion.Euler(0f, 180f, 0f));
+			Assert.Same(shot, Assert.Single(Live<CannonBulletScript>()));
+			host.Wait(0.2f);
+			Assert.Equal((0.4f, 4.2f), (MathF.Round(shot.transform.position.y, 3), MathF.Round(shot.transform.position.z, 3)));
+		}
+
 		[Fact]
 		public void Shots_ShowTheHpBar_AKillPlaysTheDeath_AnEnemyReachingTheCartTakesALife()
 		{
@@ -148,6 +188,92 @@ namespace Game.Tests
 			host.Wait(3.1f);
 			Assert.Empty(Live<Enemy_SeagullScript>());
 			Assert.Equal(40, Particle("Prtcl_Death").emitted);
+		}
+
+		/// A walker that takes a step frees the cell it took when it goes: killed in the middle of its
+		/// step, killed as its next check comes, or gone off with its blast.
+		[Fact]
+		public void Walkers_GoneInTheMiddleOfAStepOrByTheirBlast_LeaveTheirCellsOpen()
+		{
+			Halted();
+			host.Click("EnemyGenerator.DestroyAllEnemies");
+			// Shut in between two cells, a shellfish far from the cart crawls down one and back.
+			Lane((-2, 8), (-2, 7));
+			Spawn("Shellfish", "-2,0,8");
+			host.Wait(0.3f);
+			Shell.Find<Enemy_ShellfishScript>().Damaged(99);
+			Assert.Equal(new[] { 1, 1 }, Cells((-2, 8), (-2, 7)));
+			host.Wait(1.2f);
+			Assert.Empty(Live<Enemy_ShellfishScript>());
+
+			Lane((2, 8), (2, 7));
+			Spawn("Shellfish", "2,0,8");
+			host.Wait(1.5f);
+			Shell.Find<Enemy_ShellfishScript>().Damaged(99);
+			// Its check 2 s after the first comes while it sinks away: it makes no step.
+			host.Wait(1.2f);
+			Assert.Empty(Live<Enemy_ShellfishScript>());
+			Assert.Equal(new[] { 1, 1 }, Cells((2, 8), (2, 7)));
+
+			// A bombman steps down its lane to the cart and blows up in its last cell.
+			int x = Mathf.RoundToInt(Cart.transform.position.x);
+			Lane((x, 4), (x, 3), (x, 2));
+			Spawn("Bombman", $"{x},0,4");
+			host.Wait(3.5f);
+			Assert.Empty(Live<Enemy_BombmanScript>());
+			Assert.True(Particle("Prtcl_EnemyBomb").isPlaying);
+			Assert.Equal(new[] { 1, 1, 1 }, Cells((x, 4), (x, 3), (x, 2)));
+		}
+
+		/// An enemy the cart has left behind goes, and takes no step on its way: its lane stays open.
+		[Theory]
+		[InlineData("Rafflesia")]
+		[InlineData("Scarecrow")]
+		public void Walkers_LeftBehind_GoWithoutTakingACell(string kind)
+		{
+			RiddenOn();
+			int x = Mathf.RoundToInt(Cart.transform.position.x), z = Mathf.FloorToInt(Cart.transform.position.z) - (kind == "Rafflesia" ? 3 : 4);
+			var lane = new[] { (x, z - 1), (x, z), (x, z + 1) };
+			Lane(lane);
+			Spawn(kind, $"{x},0,{z}");
+			// The rafflesia, 3.3 behind the held cart, goes at its first check; the scarecrow, stepping
+			// up and down its lane after the cart, as the cart rides on.
+			if (kind == "Rafflesia") host.Wait(2.1f);
+			else
+			{
+				host.Run("click CartController.TutorialMovement false");
+				new Driver(host).Ride(10, () => Live<Enemy_ScarecrowScript>().Count == 0);
+			}
+			Assert.Empty(Live<Enemy_RafflesiaScript>().Concat(Live<Enemy_ScarecrowScript>()));
+			Assert.Equal(new[] { 1, 1, 1 }, Cells(lane));
+		}
+
+		[Fact]
+		public void RollingStone_RollsOnInItsDeadEnd_AndALeftBehindOneRollsNoMore()
+		{
+			RiddenOn();
+			int x = Mathf.RoundToInt(Cart.transform.position.x), z = Mathf.FloorToInt(Cart.transform.position.z) + 3;
+			// Up and down its lane twice, then at the top, its dead end, the only way is down again.
+			Lane((x, z), (x, z + 1), (x, z + 2));
+			Spawn("RollingStone", $"{x},0,{z}");
+			var stone = Shell.Find<Enemy_RollingStoneScript>().transform;
+			float top = 0f;
+			for (int i = 0; i < 355; i++) { host.Frames(1); top = Mathf.Max(top, stone.position.z); }
+			Assert.Equal(z + 2f, top, 1);
+			Assert.InRange(stone.position.z, z + 0.5f, z + 1.5f);
+			stone.GetComponent<Enemy_RollingStoneScript>().Damaged(99);
+
+			// Rolling down its lane away from the cart, it is left 5 behind at the end: it goes.
+			z -= 6;
+			Lane((x, z), (x, z - 1), (x, z - 2), (x, z - 3));
+			Spawn("RollingStone", $"{x},0,{z}");
+			host.Wait(3.1f);
+			Assert.Empty(Live<Enemy_RollingStoneScript>());
+			// Brought back in a closed cell, it stays there.
+			Lane((x + 1, z + 6));
+			Spawn("RollingStone", $"{x + 1},0,{z + 6}");
+			host.Wait(1f);
+			Assert.True(At(Assert.Single(Live<Enemy_RollingStoneScript>()), x + 1, z + 6));
 		}
 	}
 }
