@@ -273,10 +273,6 @@ public class Enemy_RollingStoneScript : MonoBehaviour {
         if(!firstDamaged) {
             sc_HPbarScript.Delete();
         }
-        // Its roll ends with it, so a reused stone does not go on with it.
-        if(GetComponent<iTween>() != null) {
-            Destroy(GetComponent<iTween>());
-        }
         transf_RollingStone.gameObject.SetActive(false);
     }
 	

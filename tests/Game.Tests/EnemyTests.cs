@@ -261,19 +261,20 @@ namespace Game.Tests
 			for (int i = 0; i < 355; i++) { host.Frames(1); top = Mathf.Max(top, stone.position.z); }
 			Assert.Equal(z + 2f, top, 1);
 			Assert.InRange(stone.position.z, z + 0.5f, z + 1.5f);
-			stone.GetComponent<Enemy_RollingStoneScript>().Damaged(99);
 
-			// Rolling down its lane away from the cart, it is left 5 behind at the end: it goes.
+			// Another, rolling down its lane away from the cart, is left 5 behind at the end: it goes.
 			z -= 6;
 			Lane((x, z), (x, z - 1), (x, z - 2), (x, z - 3));
 			Spawn("RollingStone", $"{x},0,{z}");
+			var left = Live<Enemy_RollingStoneScript>().Single(g => g != stone.gameObject);
 			host.Wait(3.1f);
-			Assert.Empty(Live<Enemy_RollingStoneScript>());
+			Assert.False(left.activeSelf);
 			// Brought back in a closed cell, it stays there.
-			Lane((x + 1, z + 6));
-			Spawn("RollingStone", $"{x + 1},0,{z + 6}");
+			Lane((x - 1, z + 4));
+			Spawn("RollingStone", $"{x - 1},0,{z + 4}");
+			Assert.True(left.activeSelf);
 			host.Wait(1f);
-			Assert.True(At(Assert.Single(Live<Enemy_RollingStoneScript>()), x + 1, z + 6));
+			Assert.True(At(left, x - 1, z + 4));
 		}
 	}
 }
