@@ -197,7 +197,8 @@ namespace Game.Tests
 		{
 			Halted();
 			host.Click("EnemyGenerator.DestroyAllEnemies");
-			// Shut in between two cells, a shellfish far from the cart crawls down one and back.
+			// Shut in between two cells, a shellfish far from the cart crawls down one; killed as the
+			// step begins, it frees the cell it took.
 			Lane((-2, 8), (-2, 7));
 			Spawn("Shellfish", "-2,0,8");
 			host.Wait(0.3f);
