@@ -316,6 +316,10 @@ public class BossController : MonoBehaviour {
 
 	private void FireBullet2 () {
 
+		if (isDead) {
+			return;
+		}
+
 		list_Bullet[1].Init(transf_Nozzle_L.position, bulletLife, bulletSpeed);
 	}
 
