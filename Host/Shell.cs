@@ -156,10 +156,10 @@ namespace Host
 		public void Run(string line)
 		{
 			string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-			bool mouse = w[0] != "click" && w.Contains("mouse");
-			w = mouse ? w.Where(x => x != "mouse").ToArray() : w;
 			try
 			{
+				bool mouse = w[0] != "click" && w.Contains("mouse");
+				w = mouse ? w.Where(x => x != "mouse").ToArray() : w;
 				switch (w[0])
 				{
 					case "wait": Wait(F(w[1])); break;
