@@ -248,6 +248,7 @@ namespace Host
 					HPbarScript h => $" hp {h.nowHP:0.#}/{h.maxHP:0.#}",
 					ParticleSystem p => $" emitted {p.emitted}{(p.isPlaying ? " playing" : "")}",
 					Animator a => " triggers " + string.Join(",", a.triggers),
+					Graphic g => $" alpha {g.color.a:0.###}",
 					_ => "",
 				});
 		}

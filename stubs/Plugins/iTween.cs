@@ -1,6 +1,6 @@
 // Stand-in for the iTween tweening library, written from the scripts' calls. Each call adds its own
 // iTween component to the target, which runs the tween in Update and removes itself at the end.
-// Ease names: linear, easeOutCubic, easeOutQuad, easeOutCirc, easeInQuad, easeInQuint (any case);
+// Ease names: linear, easeOutCubic, easeOutQuad, easeOutCirc, easeInQuad, easeInCubic, easeInQuint (any case);
 // a missing or unknown name (e.g. "easeInQubic") uses easeOutExpo.
 using System;
 using System.Collections;
@@ -211,6 +211,8 @@ public class iTween : MonoBehaviour
                 return MathF.Sqrt(1f - u * u);
             case "easeinquad":
                 return t * t;
+            case "easeincubic":
+                return t * t * t;
             case "easeinquint":
                 return t * t * t * t * t;
             default:
