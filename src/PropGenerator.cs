@@ -190,15 +190,15 @@ public class PropGenerator : MonoBehaviour {
 			}
 			else
 			{
-				int num;
+				int barrelIndex;
 				// Retries random slots until an inactive one turns up; if all nine colored barrels
 				// are active, prop is left empty and no barrel spawns.
 				do
 				{
-					num = Random.Range(0, list_Barrel_Colored.Count);
+					barrelIndex = Random.Range(0, list_Barrel_Colored.Count);
 				}
-				while(list_Barrel_Colored[num].activeSelf && list_Barrel_Colored.Any(s => !s.activeSelf));
-				prop = list_Barrel_Colored[num].activeSelf ? null : list_Barrel_Colored[num];
+				while(list_Barrel_Colored[barrelIndex].activeSelf && list_Barrel_Colored.Any(s => !s.activeSelf));
+				prop = list_Barrel_Colored[barrelIndex].activeSelf ? null : list_Barrel_Colored[barrelIndex];
 			}
 			if(prop)
 			{
@@ -212,13 +212,13 @@ public class PropGenerator : MonoBehaviour {
 		case "Parasol":
 			// Starts at a random slot and walks forward, wrapping after the last back to 0; if all
 			// parasols are active, the walk stops and no parasol spawns.
-			int num2 = Random.Range(0,list_Parasol.Count);
+			int parasolIndex = Random.Range(0,list_Parasol.Count);
 			do
 			{
-				prop = list_Parasol[num2++];
-				if(num2>=list_Parasol.Count)
+				prop = list_Parasol[parasolIndex++];
+				if(parasolIndex>=list_Parasol.Count)
 				{
-					num2 = 0;
+					parasolIndex = 0;
 				}
 			}
 			while(prop.activeSelf && list_Parasol.Any(s => !s.activeSelf));
