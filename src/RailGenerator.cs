@@ -280,8 +280,8 @@ public class RailGenerator : MonoBehaviour
     /// <summary>
     /// Sets the remaining tile budget directly. At 0 or below, touches place nothing.
     /// </summary>
-    public void UpdateUsableRails(int index) {
-        usableRails = index;
+    public void UpdateUsableRails(int count) {
+        usableRails = count;
     }
 
     /// <summary>

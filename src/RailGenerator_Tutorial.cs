@@ -253,8 +253,8 @@ public class RailGenerator_Tutorial : MonoBehaviour
         }
     }
 
-    public void UpdateUsableRails(int index){
-        usableRails = index;
+    public void UpdateUsableRails(int count){
+        usableRails = count;
     }
 
     /// <summary>
