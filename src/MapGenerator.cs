@@ -382,13 +382,13 @@ public class MapGenerator : MonoBehaviour {
  			if (Random.Range(0,2) == 0)
 			{
   
-  			int tmp = Random.Range(1,5);
+  			int sideTiles = Random.Range(1,5);
 
-			for(int i=0; i<tmp; i++)
+			for(int i=0; i<sideTiles; i++)
 			{
 				F = SetField(stageName);
 
-				// fixNum only steps on the left-side tiles, so tmp 4 places tiles at X 1, -1, 2,
+				// fixNum only steps on the left-side tiles, so sideTiles 4 places tiles at X 1, -1, 2,
 				// -2. lastFieldXpos stays 0, so the path continues from the center.
 				if (i==0 || i == 2)
 				{
@@ -449,9 +449,9 @@ public class MapGenerator : MonoBehaviour {
 		{
 			if (Random.Range(0,2) == 0)
 			{ 
-			int tmp = Random.Range(1,4);
+			int sideTiles = Random.Range(1,4);
 
-			for(int i=0; i<tmp;i++)
+			for(int i=0; i<sideTiles;i++)
 			{
 				F = SetField(stageName);
  				// For i 0..2 the tiles go to X 0, -2, 1; lastFieldXpos stays -1.
@@ -514,9 +514,9 @@ public class MapGenerator : MonoBehaviour {
 			// 50% exception
 	 		if  (Random.Range(0,2) == 0)
 			{
-   	  	int tmp = Random.Range(1,4);
+   	  	int sideTiles = Random.Range(1,4);
 
-		for(int i=0; i<tmp; i++)
+		for(int i=0; i<sideTiles; i++)
 		{
 			F = SetField(stageName);
 
