@@ -583,16 +583,16 @@ public class MapGenerator : MonoBehaviour {
 			{
 				if (stageName != "Grass" && mushInterval < 0) 
 				{
-					int t = Random.Range (0, 3);
+					int mushKind = Random.Range (0, 3);
 
-					if (t == 0) 
+					if (mushKind == 0) 
 					{
 						if (sc_PropGenerator.SpawnMush ("RedMush", new Vector3 (lastFieldXpos, 0, lastFieldZpos), false)) 
 						{
 							SetMapListNum (lastFieldZpos, lastFieldXpos, 2);
 						}
 					} 
-					else if (t == 1) 
+					else if (mushKind == 1) 
 					{
 						if (sc_PropGenerator.SpawnMush ("PurpleMush", new Vector3 (lastFieldXpos, 0, lastFieldZpos), false)) 
 						{
