@@ -85,9 +85,7 @@ public class DecorationGenerator : MonoBehaviour {
 
 	public void Spawn(Vector3 pos) {
 		// Values 1 and 2 pick grass, 0 picks a flower, giving grass two thirds of spawns.
-		int rnd = Random.Range (0, 3);
-		
-		if(rnd != 0) {
+		if(Random.Range (0, 3) != 0) {
 			deco = list_Grass.FirstOrDefault(g => g.gameObject.activeSelf == false);
 			
 			// When every grass is active, nothing is spawned.

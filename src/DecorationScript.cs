@@ -18,9 +18,7 @@ public class DecorationScript : MonoBehaviour {
 		transf_Deco.position = pos + new Vector3 (Random.Range (-0.3f, 0.3f), 0.046f, Random.Range (-0.3f, 0.3f));
 		
 		// Either 0 or 1 here, giving a random choice of two facings.
-		int rnd = Random.Range (0, 2);
-
-		if (rnd == 0) {
+		if (Random.Range (0, 2) == 0) {
 			transf_Deco.eulerAngles = new Vector3 (0, 90f, 0);
 		} else {
 			transf_Deco.eulerAngles = Vector3.zero;
