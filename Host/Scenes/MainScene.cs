@@ -57,8 +57,7 @@ namespace Host
 		static GameObject particles;
 		static ParticleSystem P(string name, string tag = null)
 		{
-			var p = particles.Child(name, tag).Add<ParticleSystem>();
-			return p;
+			return particles.Child(name, tag).Add<ParticleSystem>();
 		}
 
 		/// The effects the scripts find by tag or name, under one object tagged Particles.
