@@ -1,4 +1,4 @@
-// HUD needs (from MainScene.cs, all there): railGenerator, bulletGenerator, carts, mapGenerator, sun and
+// HUD needs (from MainScene.cs): railGenerator, bulletGenerator, carts, mapGenerator, sun and
 // the camera tagged MainCamera. Hud() runs after World() and links both ways in Link(): the world's
 // carts' sc_ScoreScript and sc_LifeScript, sc_BulletCounterScript, the aim marker,
 // sc_RailCounterScript and sc_UIScript; it adds BlurOptimized to the camera (Bloom is World's).
