@@ -15,7 +15,7 @@ public class Enemy_SeagullScript : MonoBehaviour {
     private ParticleSystem prtcl_Death_Main;
     private HPbarScript sc_HPbarScript;
     private float lifePoint;
-    private float targetZpos;
+    private float targetXpos;
     private float velocity;
     private bool firstDamaged;
     private bool isDead;
@@ -36,10 +36,10 @@ public class Enemy_SeagullScript : MonoBehaviour {
 	
     void Update() {
         // SmoothDamp with a 2 second smooth time gives a lagging slide to the player's x; velocity
-        // must persist between frames. The result is an x value despite the field name.
-        targetZpos =  Mathf.SmoothDamp(transf_Seagull.position.x, transf_Target.position.x, ref velocity, 2.0f);
+        // must persist between frames.
+        targetXpos =  Mathf.SmoothDamp(transf_Seagull.position.x, transf_Target.position.x, ref velocity, 2.0f);
         // Height is pinned to 0.6 each frame before the forward step.
-        transf_Seagull.position = new Vector3(targetZpos, 0.6f, transf_Seagull.position.z);
+        transf_Seagull.position = new Vector3(targetXpos, 0.6f, transf_Seagull.position.z);
         // The forward step is in local space, so the spawn rotation sets the flying direction.
         transf_Seagull.Translate(Vector3.forward * speed * Time.deltaTime);
     }
