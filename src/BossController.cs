@@ -204,9 +204,8 @@ public class BossController : MonoBehaviour {
 		}
 
 		if (keepFrontPos) {
-			// HEAL_HP_RATIO (0.2) is used here only as the bob amplitude, so y moves between 0.2
-			// and 0.6.
-			moveTargetPos = new Vector3 (transf_Target.position.x, DEFAULT_Y_POSITION + Mathf.Sin(Time.time) * HEAL_HP_RATIO, transf_Target.position.z + BOOS_FROND_POSITION);
+			// The bob amplitude is 0.2, so y moves between 0.2 and 0.6.
+			moveTargetPos = new Vector3 (transf_Target.position.x, DEFAULT_Y_POSITION + Mathf.Sin(Time.time) * 0.2f, transf_Target.position.z + BOOS_FROND_POSITION);
 			transf_Boss.position = Vector3.SmoothDamp (transf_Boss.position, moveTargetPos, ref moveVelocity, moveSpeed);
 
 		} else if (specialCharging) {
@@ -264,7 +263,7 @@ public class BossController : MonoBehaviour {
 		} else if (lifePoint / MAX_LIFE_POINT > 0.25f) {
 			actionTimer = actionInterval - 0.5f;
 			bulletLife = startBulletLife + 3.0f;				// Add bullet life
-			bulletSpeed = startBulletSpeed + HEAL_HP_RATIO;		// Add bullet speed
+			bulletSpeed = startBulletSpeed + 0.2f;				// Add bullet speed
 			pillarCount = 2;
 			attackPoint = 2.0f;
 
