@@ -22,7 +22,7 @@ public class EnemyBulletGenerator : MonoBehaviour {
 	public List<RafflesiaPoisonScript> list_RafflesiaPoison;
 	public List<LightBallScript> list_LightBall;
 	
-	private EnemyBulletScript E;
+	private EnemyBulletScript EnemyBullet;
 	private FireballScript Fireball;
 	private CannonBulletScript CannonBullet;
 	private RafflesiaPoisonScript RafflesiaPoison;
@@ -30,10 +30,10 @@ public class EnemyBulletGenerator : MonoBehaviour {
 	
 	void Start() {
 		for(int i = 0; i < MAX_EnemyBullet; i++) {
-			E = ((GameObject)Instantiate(pf_EnemyBullet)).GetComponent<EnemyBulletScript>();
-			E.transform.parent = transform;
-			E.gameObject.SetActive(false);
-			list_EnemyBullet.Add(E);
+			EnemyBullet = ((GameObject)Instantiate(pf_EnemyBullet)).GetComponent<EnemyBulletScript>();
+			EnemyBullet.transform.parent = transform;
+			EnemyBullet.gameObject.SetActive(false);
+			list_EnemyBullet.Add(EnemyBullet);
 		}
 		
 		for(int i = 0; i < MAX_EnemyBullet; i++) {
@@ -71,10 +71,10 @@ public class EnemyBulletGenerator : MonoBehaviour {
 	/// null.
 	/// </summary>
 	public GameObject Spawn(Transform _ChargePos) {
-		E = list_EnemyBullet.FirstOrDefault(e => e.gameObject.activeSelf == false);
+		EnemyBullet = list_EnemyBullet.FirstOrDefault(e => e.gameObject.activeSelf == false);
 		
-		if(E) {
-			return E.Init(_ChargePos);
+		if(EnemyBullet) {
+			return EnemyBullet.Init(_ChargePos);
 		}
 		
 		return null;
