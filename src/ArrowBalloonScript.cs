@@ -33,7 +33,7 @@ public class ArrowBalloonScript : MonoBehaviour {
 
 	void Start () {
 		// 色をランダムにして、スクリプトの処理の値もランダムにする
-		mesh_Balloon.material = list_BalloonColors[(int)(Random.Range(0,list_BalloonColors.Count))];
+		mesh_Balloon.material = list_BalloonColors[Random.Range(0,list_BalloonColors.Count)];
 
 		moveSpeed = Random.Range(0.5f,2f);
 		moveAmount = Random.Range(0.05f,0.2f);
@@ -66,7 +66,7 @@ public class ArrowBalloonScript : MonoBehaviour {
 	// バルーンを表示して、上下に動かすのを再開
 	public void ShowArrowBalloon(){
 		// 色とスピードの処理をランダムにしなおし
-		mesh_Balloon.material = list_BalloonColors[(int)(Random.Range(0,list_BalloonColors.Count))];
+		mesh_Balloon.material = list_BalloonColors[Random.Range(0,list_BalloonColors.Count)];
 		moveSpeed = Random.Range(0.5f,2f);
 		moveAmount = Random.Range(0.05f,0.2f);
 
