@@ -99,7 +99,7 @@ public class Enemy_SquidScript : MonoBehaviour
                     // Each lunge targets a point moveSpeed units toward the player, e.g. 1.5
                     // units, reached by SmoothDamp over about 0.3 s.
                     targetPos = (transf_Target.position - transf_Squid.position).normalized * moveSpeed + transf_Squid.position;
-                    targetPos.y = 0.65f;
+                    targetPos.y = defaultYPos;
                     moveInterval = 2.0f;
                 }
             }
