@@ -337,7 +337,7 @@ public class BossController : MonoBehaviour {
 		int count = pillarCount;
 		int zPos;
 		int xPos;
-		int index;
+		int mapValue;
 
 		do {
 			// Retries random cells 4–7 ahead of the player, x from -2 to 2, until the map value is
@@ -345,9 +345,9 @@ public class BossController : MonoBehaviour {
 			do {
 				zPos = Mathf.RoundToInt(transf_Target.position.z) + Random.Range(4, 8);
 				xPos = Random.Range(-2, 3);
-				index = sc_MapGenerator.GetMapListNum(zPos, xPos);
+				mapValue = sc_MapGenerator.GetMapListNum(zPos, xPos);
 
-			} while(index != 1);
+			} while(mapValue != 1);
 
 			// Marking the cell 2 stops later pillars from landing on the same cell.
 			sc_MapGenerator.SetMapListNum(zPos, xPos, 2);
