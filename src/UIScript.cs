@@ -223,7 +223,7 @@ public class UIScript : MonoBehaviour
             {
                 countTimer += 1.0f;
             }
-            tx_AddingScore.text = ((int)(Mathf.Lerp((float)restScore, (float)targetScore, countTimer))).ToString();
+            tx_AddingScore.text = ((int)(Mathf.Lerp(restScore, targetScore, countTimer))).ToString();
         }
         if (startAddPresentlScore_toRest)
         {
@@ -232,7 +232,7 @@ public class UIScript : MonoBehaviour
             {
                 countTimer += 1.0f;
             }
-            tx_AddingScore.text = ((int)(Mathf.Lerp(0f, (float)tempScore, countTimer))).ToString();
+            tx_AddingScore.text = ((int)(Mathf.Lerp(0f, tempScore, countTimer))).ToString();
         }
         if (startAddTotalScore)
         {
