@@ -6,8 +6,7 @@ using UnityEngine.Advertisements;
 public class SelectCharacterScript : MonoBehaviour {
     
     /// <summary>
-    /// Highest character index, counting from zero, so six characters exist; Move compares against
-    /// the literal 5 rather than this constant.
+    /// Highest character index, counting from zero, so six characters exist.
     /// </summary>
     const int charaMax = 5; // 0 origin
     
@@ -55,7 +54,7 @@ public class SelectCharacterScript : MonoBehaviour {
     /// num is +1 or -1; any other value changes nothing and only refreshes the arrows.
     /// </summary>
     public void Move(int num) {
-        if(num == 1 && characterNum < 5)
+        if(num == 1 && characterNum < charaMax)
             characterNum += num;
         else if(num == -1){
             if(characterNum > 0)
@@ -64,7 +63,7 @@ public class SelectCharacterScript : MonoBehaviour {
         
         // At either end only that side's arrow is hidden; the other arrow is re-enabled only when
         // moving away from an end.
-        if(characterNum == 5){
+        if(characterNum == charaMax){
             rightButton.GetComponent<Image>().enabled = false;
             rightButton.transform.FindChild("Image").GetComponent<Image>().enabled = false;
         }else if(characterNum == 0){
