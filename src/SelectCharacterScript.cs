@@ -28,7 +28,7 @@ public class SelectCharacterScript : MonoBehaviour {
         transf_Camera = Camera.main.transform;
         // The camera starts on the saved character's x, one unit per character, and keeps its
         // starting y and z for every later frame.
-        transf_Camera.position = new Vector3(characterNum, this.defaultYpos = transf_Camera.position.y, defaultZpos = transf_Camera.position.z);
+        transf_Camera.position = new Vector3(characterNum, defaultYpos = transf_Camera.position.y, defaultZpos = transf_Camera.position.z);
         // Starting at -1 lets the first Update ease the camera in from left of character 0.
         cameraXpos = -1;
         Move(0);
