@@ -40,15 +40,15 @@ public class TutorialUIScript : MonoBehaviour {
 		// A stored ButtonPosition of 0 means the buttons go on the left.
 		isButtonLeft = (GameManager.instance.ButtonPosition == 0)? true:false;
 
-		int muteState = AudioManager.instance.muteState;
-		if(muteState == 0){
+		int state = AudioManager.instance.muteState;
+		if(state == 0){
 			im_MuteButton.enabled = false;
 		}else{
 			im_MuteButton.enabled = true;
 		}
 
-		muteState = GameManager.instance.lowBatteryState;
-		if(muteState == 0){
+		state = GameManager.instance.lowBatteryState;
+		if(state == 0){
 			im_LowBatteryButton.enabled = false;
 		}else{
 			im_LowBatteryButton.enabled = true;
@@ -58,8 +58,8 @@ public class TutorialUIScript : MonoBehaviour {
 		// can later restore it.
 		defaultScreenHeight = Screen.height;
 		defaultScreenWidth = Screen.width;
-		muteState = GameManager.instance.GraphicQuality;
-		if(muteState == 0){
+		state = GameManager.instance.GraphicQuality;
+		if(state == 0){
 			tx_GraphicQualityText.text = "よい";
 			Screen.SetResolution(defaultScreenWidth, defaultScreenHeight, true);
 		}else{
@@ -76,8 +76,8 @@ public class TutorialUIScript : MonoBehaviour {
 			Screen.SetResolution(width, newHeight, true, 15);
 		}
 
-		muteState = GameManager.instance.ButtonPosition;
-		if(muteState == 0){
+		state = GameManager.instance.ButtonPosition;
+		if(state == 0){
 			tx_ButtonPosText.text = "ひだり";
 		}else{
 			tx_ButtonPosText.text = "みぎ";
@@ -248,13 +248,13 @@ public class TutorialUIScript : MonoBehaviour {
 
 	//Low Battery Settingボタン
 	public void LowBatterySetting(){
-		int muteState = GameManager.instance.lowBatteryState;
-		int turnTo = (muteState == 0)? 1:0;
+		int state = GameManager.instance.lowBatteryState;
+		int turnTo = (state == 0)? 1:0;
 		GameManager.instance.LowBatterySetting (turnTo);
 
 		// The old state is tested here. 1 means saving is now off, so shadows, bloom and fog come
 		// back on.
-		if (muteState == 1) { //ON
+		if (state == 1) { //ON
 			im_LowBatteryButton.enabled = false;
 			dLight.shadows = LightShadows.Hard;
 			Camera.main.GetComponent <UnityStandardAssets.ImageEffects.Bloom>().enabled = true;
@@ -268,13 +268,13 @@ public class TutorialUIScript : MonoBehaviour {
 	}
 
 	public void GraphicQualitySetting(){
-		int muteState = GameManager.instance.GraphicQuality;
-		int turnTo = (muteState == 0)? 1:0;
+		int state = GameManager.instance.GraphicQuality;
+		int turnTo = (state == 0)? 1:0;
 		GameManager.instance.GraphicQuality = turnTo;
 
 		// This tests the old value, so 1 means the new value is 0 and the native resolution comes
 		// back.
-		if(muteState == 1){
+		if(state == 1){
 			tx_GraphicQualityText.text = "よい";
 			Screen.SetResolution(defaultScreenWidth, defaultScreenHeight, true);
 		}else{
