@@ -67,12 +67,12 @@ public class TutorialUIScript : MonoBehaviour {
 			// Scale factor that caps the height at 1024 while keeping the aspect ratio. A
 			// 1536x2048 screen gives 0.5, so 768x1024. A screen already 1024 or shorter is capped
 			// at 1 and keeps its size. The last argument requests a 15 Hz refresh rate.
-			float height = 1024f / Screen.height;
-			if(height > 1f){
-				height = 1f;
+			float scale = 1024f / Screen.height;
+			if(scale > 1f){
+				scale = 1f;
 			}
-			int width = (int)(Screen.width * height);
-			int newHeight = (int)(Screen.height * height);
+			int width = (int)(Screen.width * scale);
+			int newHeight = (int)(Screen.height * scale);
 			Screen.SetResolution(width, newHeight, true, 15);
 		}
 
@@ -281,12 +281,12 @@ public class TutorialUIScript : MonoBehaviour {
 			tx_GraphicQualityText.text = "ふつう";
 			// This reads the current Screen.height, which may already be the reduced size rather
 			// than the captured default.
-			float height = 1024f / Screen.height;
-			if(height > 1f){
-				height = 1f;
+			float scale = 1024f / Screen.height;
+			if(scale > 1f){
+				scale = 1f;
 			}
-			int width = (int)(Screen.width * height);
-			int newHeight = (int)(Screen.height * height);
+			int width = (int)(Screen.width * scale);
+			int newHeight = (int)(Screen.height * scale);
 			Screen.SetResolution(width, newHeight, true, 15);
 		}
 	}
