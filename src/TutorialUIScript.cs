@@ -292,12 +292,12 @@ public class TutorialUIScript : MonoBehaviour {
 	}
 
 	public void ChangeButtonPos(){
-		int isLeft = GameManager.instance.ButtonPosition;
-		int turnTo = (isLeft == 0)? 1:0;
+		int state = GameManager.instance.ButtonPosition;
+		int turnTo = (state == 0)? 1:0;
 		GameManager.instance.ButtonPosition = turnTo;
 		// This only changes which side is shown next, by StartGame or unpausing. Buttons already
 		// on screen are not moved.
-		if(isLeft == 1){
+		if(state == 1){
 			tx_ButtonPosText.text = "ひだり";
 			isButtonLeft = true;
 		}else{
