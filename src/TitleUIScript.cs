@@ -804,13 +804,13 @@ public class TitleUIScript : MonoBehaviour {
 		GameManager.instance.TotalCoins = -needCoin;
 		tx_TotalCoin.text = GameManager.instance.TotalCoins.ToString() + ADD_TOP_COIN_TEXT;
 
-		bool returnFlag = WeaponLevelManager.instance.LevelUp (choosingWeaponNum);
+		bool isGun = WeaponLevelManager.instance.LevelUp (choosingWeaponNum);
 
 
 		go_DetailLevelUpWindow.SetActive (false);
 
 		// 最後に変更
-		if (returnFlag) {
+		if (isGun) {
 			sc_GunListScript.SetGun ();
 		}
 
