@@ -457,7 +457,7 @@ public class BulletGenerator : MonoBehaviour {
 			speed_Power = 1.6f;
 			break;
 		case 3:
-			speed_Count = MAX_BULLETS; 
+			speed_Count = 60; 
 			speed_Power = 1.8f;
 			break;
 		case 4:
@@ -478,7 +478,7 @@ public class BulletGenerator : MonoBehaviour {
 		switch(level)
 		{
 		case 1:
-			laser_Count = MAX_SPECIAL_BULLETS; 
+			laser_Count = 20; 
 			laser_Power = 2.6f;
 			break;
 		case 2:
@@ -689,7 +689,7 @@ public class BulletGenerator : MonoBehaviour {
 							// Integer range 0-19, so each band has these odds. 0-2 (3/20): life
 							// /1.5, power *0.95. 3-5 (3/20): life /2, power *0.9. 6-8 (3/20): both
 							// *1.2. 9-19 (11/20): unchanged.
-							int randomNumber = UnityEngine.Random.Range(0, MAX_SPECIAL_BULLETS);
+							int randomNumber = UnityEngine.Random.Range(0, 20);
 							
 							if(randomNumber <= 2)
 							{
@@ -845,9 +845,9 @@ public class BulletGenerator : MonoBehaviour {
 	{
 		if(charge)
 		{
-			// A burst of MAX_BULLETS particles is emitted once when charging starts. Stopping
+			// A burst of 60 particles is emitted once when charging starts. Stopping
 			// clears both the charging and charged effects.
-			prtcl_Gun5_Charging.Emit(MAX_BULLETS);
+			prtcl_Gun5_Charging.Emit(60);
 		}
 		else
 		{
