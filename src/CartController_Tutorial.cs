@@ -350,7 +350,7 @@ public class CartController_Tutorial : MonoBehaviour
 			{
 				// 死
 				sc_LifeScript.LifePoint(-100);
-				Camera.main.GetComponent<CameraController>().ShakeScreen(DEFAULT_ROTATE_SPEED);
+				Camera.main.GetComponent<CameraController>().ShakeScreen(0.1f);
 				Death();
 			}
 		}
@@ -481,7 +481,7 @@ public class CartController_Tutorial : MonoBehaviour
 		else
 		{
 			StartCoroutine("InvicibleTime");
-			Camera.main.GetComponent<CameraController>().ShakeScreen(DEFAULT_ROTATE_SPEED);
+			Camera.main.GetComponent<CameraController>().ShakeScreen(0.1f);
 			GameObject.FindWithTag("Audio").GetComponent<AudioManager>().PlaySE("PlayerDamaged");
 		}
 	}
