@@ -146,7 +146,7 @@ public class CartController : MonoBehaviour {
 			DEFAULT_SPEED = 1.4f;
 		}
 		speed = DEFAULT_SPEED;
-		rotateSpeed = 1;
+		rotateSpeed = DEFAULT_ROTATE_SPEED;
 
 		// 無敵時間の持続時間を設定する
 		int level = WeaponLevelManager.instance.LoadWeaponLevel (9);
@@ -892,7 +892,7 @@ public class CartController : MonoBehaviour {
 		// スピード増減処理フラグを解除して、スピードと回転スピードを通常の値に戻す
 		changeingSpeed = false;
 		speed = DEFAULT_SPEED;
-		rotateSpeed = 1;
+		rotateSpeed = DEFAULT_ROTATE_SPEED;
 	}
 
 	// レール1個に対応するトロッコのスピード演算スキーム(beginnerModeであり、DEFAULT_SPEEDが1.4f以下の際に、上限までスピードを格納する)
