@@ -86,7 +86,7 @@ public class CartController_Tutorial : MonoBehaviour
 	private float nowAngle;
 
 	private float timer = 0.0f;	// 経過時間
-	private float timeTime = 0.0f;
+	private float totalTime = 0.0f;
 
 	private bool statusUp = false;
 	private bool isFellinWater = false;
@@ -147,7 +147,7 @@ public class CartController_Tutorial : MonoBehaviour
 		transf_MoveSmoke.position = transf_PrtclPos.position;
 		transf_MoveSmoke.eulerAngles = new Vector3(340,transf_Cart.eulerAngles.y + 180f,0f);
 		timer += Time.deltaTime;
-		timeTime += Time.deltaTime;
+		totalTime += Time.deltaTime;
 		poisonTimer -= Time.deltaTime;
 
 		Ray ray = new Ray(transf_Cart.position, -Vector3.up);
