@@ -20,8 +20,6 @@ public class ChestScript : MonoBehaviour {
 
 	private HPbarScript sc_HPbarScript;
 
-	private static Dictionary<string, int> GetCoinList;
-	private static Dictionary<string, int> UpGetCoinList;
 	private bool upGetCoins = false;
 
 	private float lifePoint = 3f;

@@ -17,8 +17,6 @@ public class ItemScript : MonoBehaviour {
 	private bool move = false;
 	private float rotateTimer = 0;
 
-	static Dictionary<string, int> akt;
-
 		/// <summary>
 		/// Animated spawn: the item rises from y 0 to 0.5 and grows over one second, and only
 		/// becomes collectable when the tween completes.

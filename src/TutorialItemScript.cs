@@ -27,11 +27,9 @@ public class TutorialItemScript : MonoBehaviour
 	private int randomItemCounter;
 	private float itemChangeSpeed = 0.1f;
 	/// <summary>
-	/// itemNumList and amn are not read by this class.
+	/// itemNumList is not read by this class.
 	/// </summary>
 	private List<int>itemNumList = new List<int>{0,1,2,3,4,5,6,7,8,};
-
-	static Dictionary<string,int> amn;
 
 	// Use this for initialization
 	void Start()

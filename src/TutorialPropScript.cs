@@ -41,8 +41,6 @@ public class TutorialPropScript : MonoBehaviour
 
     public TutorialPropScript[] redMush_Children;
 
-    static Dictionary<string, int> amo;
-
     void Start()
     {
         transf_Prop = GetComponent<Transform>();
