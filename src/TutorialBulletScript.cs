@@ -58,7 +58,6 @@ public class TutorialBulletScript : MonoBehaviour
 			upBulletPower = 1f;
 		}
 
-		// --- 合体版 ---
 		switch (bulletType)
 		{
 		case 0:
